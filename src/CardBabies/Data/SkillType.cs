@@ -1,0 +1,47 @@
+using DorvaDex.Data;
+
+namespace CardBabies.Data
+{
+	/// <summary>
+	/// The constants are the skill ID strings used in data; plain attack uses "0".
+	/// </summary>
+	public class SkillType : XmlObject
+	{
+		public  const string QUEST_PROGRESS = "quest";
+		public const string COMMANDER_MESSAGE = "commanderMessage";
+		public const string ATTACK = "0";
+		public const string RALLY = "rally";
+		public const string RALLY_ALL = "rallyall";
+		public const string STRIKE = "strike";
+		public const string SLOW = "slow";
+		public const string FAST = "fast";
+		public const string ARMORED = "armored";
+		public const string WEAKEN = "weaken";
+		public const string WEAKEN_ALL = "weakenall";
+		public const string BERSERK = "berserk";
+		public const string PIERCE = "pierce";
+		public const string COUNTER = "counter";
+		public const string POISON = "poison";
+		public const string BARRIER = "barrier";
+		public const string BARRIER_ALL = "barrierall";
+		public const string INVIGORATE = "invigorate";
+		public const string OUTLAST = "outlast";
+		public const string HEAL = "heal";
+		public const string HEAL_ALL = "healall";
+		public const string LEECH = "leech";
+		public const string INSPIRE = "inspire";
+		public const string SHRAPNEL = "shrapnel";
+		public const string NIMBUS = "nimbus";
+
+		public string SkillTypeID { get; set; }
+		public string Anim { get; set; }
+		public string Icon { get; set; }
+		public int Order { get; set; }
+		public string Sound { get; set; }
+		public string ShortDesc { get; set; }
+
+		public string TargetAnim { get; set; }
+		public string ActorAnim { get; set; }
+		public string Projectile { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SceneBootstrap : MonoBehaviour {
+	[SerializeField]
+	private int defaultSceneIndex = 0;
+}
