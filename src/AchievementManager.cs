@@ -3,13 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection.Emit;
-using MiniJSON;
 using DorvaDex.Data;
-using DorvaDex.Data.IOModel;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 using Object = UnityEngine.Object;
 
 /// <summary>

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using P31.Json;
 using DorvaDex.Data;
-using DorvaDex.Data.IOModel;
 
 
 [AddComponentMenu("Tyrant/Managers/App Manager")]

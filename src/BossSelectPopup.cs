@@ -5,8 +5,6 @@ using System;
 using TMPro;
 using CardBabies.Data;
 using CardBabies.Utils;
-using Data;
-using P31RestKit;
 
 public class BossSelectPopup : Popup
 {

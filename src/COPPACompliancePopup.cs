@@ -2,8 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using CardBabies.Data;
-using P31RestKit;
-using KongregateAPI;
+using static KongregateAPI;
 
 public class COPPACompliancePopup : Popup 
 {

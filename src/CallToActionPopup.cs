@@ -1,7 +1,7 @@
 using UnityEngine;
 using TMPro;
 using System;
-using KongregateAPI;
+using static KongregateAPI;
 
 public class CallToActionPopup : Popup {
 
@@ -42,7 +42,7 @@ public class CallToActionPopup : Popup {
             if (ImageName != null)
                 ActionImage.SetSprite(ImageName);
             if (PrefabName != null)
-                ActionPrefab.LoadAsset(PrefabName);
+                ActionPrefab.LoadAsset(PrefabName, 0);
         }
 
 

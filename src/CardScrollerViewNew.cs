@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CardBabies;
 using CardBabies.Data;
-using CardBabies.Network;
 using UnityEngine;
 using CardBabies.Utils;
 

@@ -36,6 +36,7 @@ public abstract class CardView : MonoBehaviour {
     inDeck,
     needsResearch,
     learnedCombo,
+    ready,
     noCombo
   }
 

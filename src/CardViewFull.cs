@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using TMPro;
-using com.ootii.Messages;
 using CardBabies.Utils;
 using CardBabies.Data;
 

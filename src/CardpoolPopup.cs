@@ -1,4 +1,3 @@
-using CardBabies.TextMeshProUtils;
 using CardBabies.Utils;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +8,7 @@ using UnityEngine;
 /// a countdown to the box's end time.
 /// </summary>
 public class CardpoolPopup : Popup {
-    public Service.ServiceStoreItemData model { get; private set; }  
+    public ServiceStoreItemData model { get; private set; }  
 
     public TMPro.TextMeshPro[] CostTexts;
     public Transform[] HardCurrencyIcons;
@@ -51,7 +50,7 @@ public class CardpoolPopup : Popup {
 		}
 	}
 
-    public CardpoolPopup Init(Service.ServiceStoreItemData item, string shopTabName = "") {
+    public CardpoolPopup Init(ServiceStoreItemData item, string shopTabName = "") {
         base.Init();
         originTracking = shopTabName;
 
@@ -63,23 +62,23 @@ public class CardpoolPopup : Popup {
     void Awake() {
         // Subscribed in Awake and removed in OnDestroy, so a purchase refreshes this popup even
         // while it is hidden.
-        Messenger<Service.ServiceStoreItemData>.AddListener("STORE_PURCHASE", updateItem);
+        Messenger<ServiceStoreItemData>.AddListener("STORE_PURCHASE", updateItem);
     }
 
     void OnDestroy() {
-        Messenger<Service.ServiceStoreItemData>.RemoveListener("STORE_PURCHASE", updateItem);
+        Messenger<ServiceStoreItemData>.RemoveListener("STORE_PURCHASE", updateItem);
     }
 
-    void updateItem(Service.ServiceStoreItemData item) {
+    void updateItem(ServiceStoreItemData item) {
         // The store's current copy is fetched by ID because the broadcast item may not carry
         // updated progress. It refreshes whatever item arrives, not only the one on display.
         SetItem(Managers.Store.GetStoreItemByID(item.ItemID));
     }
     
-    void SetItem(Service.ServiceStoreItemData item) {
+    void SetItem(ServiceStoreItemData item) {
         model = item;
 
-        var cardpool = new List<Service.ServiceCardData>();
+        var cardpool = new List<ServiceCardData>();
         var progress = new Dictionary<int, int>();
         var counts = new Dictionary<int, int>();
         var totalProgress = 0;
@@ -88,7 +87,7 @@ public class CardpoolPopup : Popup {
         for(int i = 0; i < item.BoxPool.Count; i++) {
             var cardID = item.BoxPool[i].ID;
 
-            cardpool.Add(new Service.ServiceCardData(cardID, 1));
+            cardpool.Add(new ServiceCardData(cardID, 1));
             // counts.Add throws if the pool lists the same card ID twice.
             counts.Add(cardID, item.BoxPool[i].Count);
             totalCounts += item.BoxPool[i].Count;
@@ -106,12 +105,12 @@ public class CardpoolPopup : Popup {
 
         Cardpool.SetItems(cardpool, progress, counts);
 
-        var newCombos = new List<Service.ServiceCardData>();
+        var newCombos = new List<ServiceCardData>();
 
         for(int i = 0; i < item.NewCombos.Count; i++) {
             var cardID = item.NewCombos[i].CardID;
 
-            newCombos.Add(new Service.ServiceCardData(cardID, 1));
+            newCombos.Add(new ServiceCardData(cardID, 1));
         }
 
         NewCombos.SetItems(newCombos);
@@ -139,9 +138,9 @@ public class CardpoolPopup : Popup {
             transform.gameObject.SetActive(!model.IsPremium);
         }
         
-        ScreenUtil.SetSprite(BoxPoster, model.Picture + "_poster", placeholderImageName: "placeholder_poster");
+        ScreenUtil.SetSprite(BoxPoster, model.Picture + "_poster", defaultSpriteName: "placeholder_poster");
         
-        var data = new Service.ServiceCardData(model.ChaseCardID, 1);
+        var data = new ServiceCardData(model.ChaseCardID, 1);
         // The chase card must be in BoxPool, or these dictionary lookups throw
         // KeyNotFoundException.
         ChaseCard.initialize(data, progress[model.ChaseCardID], counts[model.ChaseCardID], true);

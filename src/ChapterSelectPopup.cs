@@ -1,8 +1,6 @@
 using CardBabies.Utils;
-using P31RestKit;
 using System.Collections.Generic;
 using UnityEngine;
-using Service;
 
 public class ChapterSelectPopup : Popup
 {

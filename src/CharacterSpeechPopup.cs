@@ -1,6 +1,4 @@
-using CardBabies.TextMeshProUtils;
 using CardBabies.Utils;
-using Service;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -222,7 +220,7 @@ public class CharacterSpeechPopup : Popup {
                 // The first letter of the picture name is lowercased. Picture must be non-empty,
                 // or Substring throws.
                 var portraitImageName = nextLine.Picture.Substring(0, 1).ToLower() + nextLine.Picture.Substring(1) + "_dialog";
-                ScreenUtil.SetSprite(NextCharacter, portraitImageName, placeholderImageName: "placeholder_dialog");
+                ScreenUtil.SetSprite(NextCharacter, portraitImageName, defaultSpriteName: "placeholder_dialog");
                 // The character is placed off-screen at x ±3, then moves ±3.5 and back by 0.5,
                 // ending at x 0.
                 NextCharacter.transform.localPosition = new Vector3(nextLine.IsEnemy ? 3 : -3, NextCharacter.transform.localPosition.y, NextCharacter.transform.localPosition.z);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Service;
 
 /// <summary>
 /// Confirms recycling a set of cards and shows the total salvage points they would yield.

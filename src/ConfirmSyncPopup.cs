@@ -1,5 +1,4 @@
 using UnityEngine;
-using Service;
 
 public class ConfirmSyncPopup : Popup
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Service;
 
 public class CreateGuildPopup : Popup
 {
@@ -103,7 +102,7 @@ public class CreateGuildPopup : Popup
                     recruitmentStatus,
                     minRank,
                     message,
-                    iconId));
+                    iconId, null));
 
             // Hide runs after settings are sent, whether or not that call succeeded. Touch is only
             // restored when creation failed.

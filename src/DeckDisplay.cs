@@ -7,12 +7,6 @@ using DorvaDex;
 using DorvaDex.Data;
 using CardBabies;
 using CardBabies.Data;
-using CardBabies.Combat;
-using CardBabies.TileMachine;
-using CardBabies.Geometry;
-using CardBabies.Combat.Logic;
-using CardBabies.Raid;
-using DorvaDex.GUI;
 
 /// <summary>
 /// Card back stack for a deck. Cards are filled from the end, so the last numVisibleCards are

@@ -2,7 +2,6 @@ using CardBabies.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Service;
 
 public class DefeatPopup : Popup {
     public GameObject ContinueButton;

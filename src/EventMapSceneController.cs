@@ -3,8 +3,7 @@ using CardBabies.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Sound;
+using static DorvaDex.AbstractManagers;
 
 /// <summary>
 /// Event map screen: binds map nodes to the current event's first campaign, claims milestone

@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Utilities;
+using static DorvaDex.AbstractManagers;
 
 public class ExperimentManager : GameManager
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Utilities;
+using static DorvaDex.AbstractManagers;
 
 public abstract class GameManager : MonoBehaviour, IManager
 {

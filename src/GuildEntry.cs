@@ -1,4 +1,3 @@
-using CardBabies.Card;
 using System;
 using System.Linq;
 using UnityEngine;

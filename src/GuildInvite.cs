@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using CardBabies.Card;
 
 /// <summary>
 /// One pending guild invite; the callbacks receive this view rather than the invite data so the

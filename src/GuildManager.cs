@@ -5,8 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Utilities;
+using static DorvaDex.AbstractManagers;
 using System.Diagnostics;
 
 public class GuildManager : GameManager

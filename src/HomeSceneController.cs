@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using CardBabies.Data;
-using DorvaDex.Sound;
 
 /// <summary>
 /// Home menu: tutorial gating, event reward claiming, menu characters and entry points to the other

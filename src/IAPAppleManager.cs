@@ -4,8 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Utilities;
+using static DorvaDex.AbstractManagers;
 using System.Diagnostics;
 
 /// <summary>

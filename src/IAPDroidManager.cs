@@ -4,8 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
-using DorvaDex.Utilities;
+using static DorvaDex.AbstractManagers;
 using System.Diagnostics;
 
 /// <summary>
@@ -241,7 +240,7 @@ public class IAPDroidManager : IAPManager, IPurchaseManager
         if (error == TASK_AFFINITY_ERROR)
         {
             this.Reset();
-            Messenger.Broadcast("IAP_PURCHASE_SUCCESS");
+            Messenger<VerifyPurchaseResponse>.Broadcast("IAP_PURCHASE_SUCCESS", null);
         }
         else
         {

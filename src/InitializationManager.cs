@@ -103,7 +103,7 @@ public class InitializationManager : GameManager
         // still processed and marks the manager Started.
         if (!res.Response.Result && !string.IsNullOrEmpty(res.Response.ResultMessage))
         {
-            TyrantScreen screen = Managers.Screen;
+            ScreenManager screen = Managers.Screen;
             screen.Say(res.Response.ResultMessage);
             return;
         }

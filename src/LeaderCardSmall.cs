@@ -1,5 +1,4 @@
 using CardBabies.Data;
-using GameDataEditor;
 using DorvaDex.Data;
 using System;
 using UnityEngine;

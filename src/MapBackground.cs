@@ -1,4 +1,4 @@
-using Synodex.AssetBundleWrapper;
+using static Synodex.AssetBundleWrapper;
 using CardBabies.Data;
 using UnityEngine;
 

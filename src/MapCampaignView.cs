@@ -98,7 +98,7 @@ public class MapCampaignView : MonoBehaviour {
                 Nodes[i].IsFirstMissionInCampaign = i == 0;
 
                 Card commander = Managers.Card.GetCardByID(mission.CommanderID);
-                ScreenUtil.SetSprite(Nodes[i].Portrait, commander.LeaderPictureNode, atlasName: "LeadersBosses");
+                ScreenUtil.SetSprite(Nodes[i].Portrait, commander.LeaderPictureNode, commander.BundleID, "LeadersBosses");
 
                 i++;
 

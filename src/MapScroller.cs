@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using CardBabies.Data;
-using CardBabies.Views;
 using CardBabies.Utils;
 
 /// <summary>

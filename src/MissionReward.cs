@@ -1,5 +1,4 @@
 using UnityEngine;
-using CardBabies.Views;
 using CardBabies.Data;
 
 /// <summary>

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Linq;
 
 using DorvaDex.Data;
-using DorvaDex.libs;
-using DorvaDex.Form;
 using DorvaDex;
 
 public class OptionsPopup : Popup {

@@ -1,4 +1,3 @@
-using Data;
 using TMPro;
 using UnityEngine;
 

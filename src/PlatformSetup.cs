@@ -1,5 +1,4 @@
 using System.Collections;
-using Rebuild.Configuration;
 using UnityEngine;
 
 [AddComponentMenu("Tyrant/Init/Platform Setup")]

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DorvaDex;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using DorvaDex.Data;
-using DorvaDex.Util;
 
 /// Manager for handling all Tyrant player data, includes the local player data table and acts as the interface
 /// to remote services for ALL operation, when the player is logged in
@@ -268,7 +267,7 @@ public class PlayerManager : GameManager
 				UserData.Name = value;
 				// The local name changes at once; the server update runs as a coroutine that is
 				// not awaited.
-				StartCoroutine(Service.SetUserName(value));
+				StartCoroutine(Service.SetUserName(value, null));
 			}
 		}
 	}
@@ -700,7 +699,7 @@ public class PlayerManager : GameManager
 	/// Request a user data update from the server
 	public void Refresh()
 	{
-		StartCoroutine(Service.GetUserData());
+		StartCoroutine(Service.GetUserData(null));
 	}
 
 	/// Called periodically to update tasks

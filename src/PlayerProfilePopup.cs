@@ -5,7 +5,6 @@ using TMPro;
 
 using UnityEngine;
 
-using DorvaDex.Net;
 
 public class PlayerProfilePopup : Popup {
 	public GameObject Loading;

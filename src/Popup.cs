@@ -3,7 +3,6 @@ using UnityEngine;
 using System;
 
 using CardBabies;
-using CardBabies.Tween;
 using CardBabies.Utils;
 
 public abstract class Popup : MonoBehaviour {

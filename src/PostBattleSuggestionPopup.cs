@@ -3,7 +3,6 @@ using TMPro;
 
 using UnityEngine;
 
-using DorvaDex.libs;
 
 public class PostBattleSuggestionPopup : Popup {
     public tk2dUIItem ActionButton;

@@ -3,12 +3,8 @@ using TMPro;
 using UnityEngine;
 
 using CardBabies.Utils;
-using CardBabies.Tween;
-using CardBabies.AppCore;
-using CardBabies.View;
 using CardBabies.Data;
 using CardBabies;
-using CardBabies.Extension;
 
 public class PrizeCardPopup : Popup {
 	public Transform CardContainer;
@@ -20,7 +16,7 @@ public class PrizeCardPopup : Popup {
 	public PrizeCardPopup Init(int cardID, string title = null, string message = null) {
 		base.Init();
 
-		GameObject cardView = CardViewFull.instantiateCard(cardID);
+		GameObject cardView = CardViewFull.instantiateCard(cardID, 1);
 		// The card is put on the popup's layer so it renders and takes touch with it.
 		ScreenUtil.SetLayer(cardView, this.gameObject.layer);
 		cardView.GetComponent<CardViewFull>().V2 = true;

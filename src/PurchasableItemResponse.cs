@@ -1,4 +1,3 @@
-using Kongregate.Mobile.TyrantM.Data;
 using DorvaDex.Data;
 using System.Collections.Generic;
 

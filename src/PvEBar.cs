@@ -1,6 +1,5 @@
 using System.Collections;
 using CardBabies.Data;
-using Commander.IAP;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using CardBabies.Data;
-using Commander.IAP;
 using UnityEngine;
 
 /// <summary>

@@ -6,10 +6,10 @@ using CardBabies;
 using CardBabies.Data;
 using CardBabies.Utils;
 using DorvaDex.Data;
-using DorvaDex.libs;
 using DorvaDex;
 
 public class PvPLeaderboardPopup : Popup {
+    public enum eTabType { Rankings, Milestones }
     public GameObject LeaderboardEntryPrefab;
     public GameObject PVPRewardPrefab;
     public GameObject LeaderInfoPopupPrefab;

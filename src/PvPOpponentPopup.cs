@@ -1,7 +1,6 @@
 using CardBabies.Data;
 using UnityEngine;
 using System.Collections.Generic;
-using CardBabies.Managers;
 using System.Collections;
 using TMPro;
 

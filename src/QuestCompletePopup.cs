@@ -1,7 +1,5 @@
 using UnityEngine;
-using CardBabies.Core;
 using CardBabies.Data;
-using CardBabies.Managers;
 
 /// <summary>
 /// Shows a finished quest, asks the server to complete it, and on close either shows the rewards

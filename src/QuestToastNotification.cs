@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CardBabies.Data;
 using UnityEngine;
-using CardBabies.Managers;
 
 public class QuestToastNotification : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using CardBabies.Data;
-using CardBabies.Tools;
 using CardBabies.Utils;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using CardBabies.Core;
 using CardBabies.Data;
-using CardBabies.Managers;
 using System.Collections.Generic;
 using System.Linq;
 

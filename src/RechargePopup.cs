@@ -1,5 +1,4 @@
 using UnityEngine;
-using CardBabies.Managers;
 using TMPro;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CardBabies.Core;
 
 /// <summary>
 /// Reveals a newly found combo: the two source cards animate in, then the combo card's rarity glow,

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using TMPro;
 using CardBabies.Data;
-using CardBabies.Data.Controllers;
 
 public class ResearchPopup : Popup {
 	public tk2dCameraAnchor CloseButtonAnchor;

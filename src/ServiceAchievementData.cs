@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Kongregate.Mobile.TyrantM.AchievementPopup;
 using DorvaDex.Data;
 using UnityEngine;
 

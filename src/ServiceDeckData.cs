@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DorvaDex.Data;
 using DorvaDex;
-using Fabric;
 
 /// <summary>
 /// Deck snapshot read from a server reply, including its repair window and the cards it holds.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DorvaDex.Data;
 using DorvaDex;
-using Fabric;
 
 /// <summary>
 /// Timed event with a tracking window, a claim window and two reward lists; Action picks the screen

@@ -11,6 +11,7 @@ public class ServiceGuildActivityData : ServiceData
 	public const int TYPE_LEAVE = 3;
 	public const int TYPE_PROMOTE = 4;
 	public const int TYPE_DEMOTE = 5;
+	public enum ActivityType { JoinGuild = TYPE_JOIN, KickedFromGuild = TYPE_KICK, LeaveGuild = TYPE_LEAVE, Promotion = TYPE_PROMOTE, Demote = TYPE_DEMOTE }
 
 	#region Properties
 

@@ -71,7 +71,7 @@ public class ShopItemView : MonoBehaviour
             CostDisplay.ShowCost(model.Cost.ToString(), model.IsPremium);
         }
 
-        Prefab.gameObject.ChangeLayerWithChildren(Prefab.gameObject.layer);
+        ScreenUtil.ChangeLayerWithChildren(Prefab.gameObject, Prefab.gameObject.layer);
     }
 
     public void BuyClicked()

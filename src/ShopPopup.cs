@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using CardBabies.UI;
 using UnityEngine;
 using CardBabies.Data;
-using Holoville.HOTween.Examples;
 using CardBabies.Utils;
-using Commander.IAP;
-using DarkTonic.MasterAudio;
 
 /// <summary>
 /// Shop popup with featured, card pack and gem tabs. Tab index is also the category id used for

@@ -4,8 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using LitJson;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using DorvaDex.Data;
 using CardBabies.Data;
 
@@ -15,6 +14,7 @@ using CardBabies.Data;
 /// </summary>
 public class TutorialManager : GameManager
 {
+	public enum Stage { TESTBED_INTRO, TESTBED_ADVANCED }
 	private const bool IS_TUTORIAL_ACTIVE = true;
 
 	private Dictionary<int, Tutorial>	_Tutorials;

@@ -1,8 +1,6 @@
 using System.Collections;
 using CardBabies.Utils;
-using Holoville.HOTween.Examples;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using CardBabies.Data;
 
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ namespace DorvaDex {
         [SerializeField] GameObject popup;
 
         public void OpenPopup() {
-            Managers.Popup.LoadPopup(popup);
+            Managers.Popup.GetComponent<PopupManager>().LoadPopup(popup);
         }
 
         /// <summary>
@@ -14,7 +14,7 @@ namespace DorvaDex {
         /// null if there is no T.
         /// </summary>
         public T OpenPopup<T>() where T : MonoBehaviour {
-            SynapsePopup synapsePopup = Managers.Popup.LoadPopup(popup);
+            SynapsePopup synapsePopup = Managers.Popup.GetComponent<PopupManager>().LoadPopup(popup);
             return synapsePopup.GetComponent<T>();
         }
     }

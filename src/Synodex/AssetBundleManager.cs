@@ -4,7 +4,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using DorvaDex;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using DorvaDex.Data;
 
 namespace Synodex
@@ -283,7 +283,7 @@ namespace Synodex
             if ( !bundleMap.ContainsKey( bundleID ) )
             {
                 // Unknown ids are logged and callers get null or false, not an exception.
-                SLog.Assets.Error( ELogMessage.INVALID_BUNDLE_LOADED, bundleID );
+                SLog.Assets.Error( ErrorReporting.Code.ASSET_BUNDLE_ERROR, bundleID, ELogMessage.INVALID_BUNDLE_LOADED.ToString() );
                 return null;
             }
 

@@ -3,7 +3,7 @@ using System.IO;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 
 namespace Synodex {
 	public class AssetBundleWrapper {

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Synodex;
-using Synodex.AssetBundleWrapper;
+using static Synodex.AssetBundleWrapper;
 using UnityEngine;
-using tk2dRuntime;
-using Synodex.Components;
 using TMPro;
 
 namespace CardBabies.Utils

@@ -1,0 +1,1 @@
+public enum TEffect { Skills }

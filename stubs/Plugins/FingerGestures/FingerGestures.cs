@@ -1,0 +1,18 @@
+// Stand-in for FingerGestures: the static gesture events and their delegate types; no gesture ever fires.
+using System;
+using UnityEngine;
+
+public class FingerGestures : MonoBehaviour
+{
+	[Flags] public enum SwipeDirection { Right = 1, Left = 2, Up = 4, Down = 8 }
+	public delegate void TapEventHandler(Vector2 fingerPos);
+	public delegate void DragBeginEventHandler(Vector2 fingerPos, Vector2 startPos);
+	public delegate void DragMoveEventHandler(Vector2 fingerPos, Vector2 delta);
+	public delegate void DragEndEventHandler(Vector2 fingerPos);
+	public delegate void SwipeEventHandler(Vector2 startPos, SwipeDirection direction, float velocity);
+	public static event TapEventHandler OnTap;
+	public static event DragBeginEventHandler OnDragBegin;
+	public static event DragMoveEventHandler OnDragMove;
+	public static event DragEndEventHandler OnDragEnd;
+	public static event SwipeEventHandler OnSwipe;
+}

@@ -1,0 +1,58 @@
+// Stand-in for the Kongregate SDK: the API exists but is never ready and the player is a guest; calls do nothing.
+// KongregateSDKScope.KongregateAPI lets the qualified form `KongregateAPI.KongregateAPI.GetAPI()` resolve to the same object.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class KongregateSDKScope
+{
+	public static class KongregateAPI { public static global::KongregateAPI GetAPI() { return global::KongregateAPI.GetAPI(); } }
+}
+
+public class KongregateAPI : KongregateSDKScope
+{
+	static readonly global::KongregateAPI api = new global::KongregateAPI();
+	public static global::KongregateAPI GetAPI() { return api; }
+	public bool IsReady() { return false; }
+	public readonly KongServices Services = new KongServices();
+	public readonly KongMobile Mobile = new KongMobile();
+	public readonly KongAnalytics Analytics = new KongAnalytics();
+	public readonly KongStats Stats = new KongStats();
+
+	public class KongServices
+	{
+		public bool IsGuest() { return true; }
+		public long GetUserId() { return 0; }
+		public string GetGameAuthToken() { return ""; }
+		public string GetUsername() { return "Guest"; }
+		public bool HasUnreadGuildMessages() { return false; }
+		public void SetCharacterToken(string token) { }
+	}
+
+	public class KongMobile
+	{
+		public void ButtonHide() { }
+		public void OpenKongregateWindow(string target = null) { }
+	}
+
+	public class KongAnalytics
+	{
+		public string GetAutoPropertiesJSON() { return "{}"; }
+		public void StartPurchase(string productId, int quantity, Dictionary<string, object> props) { }
+		public void FinishPurchase(string result, string transactionId, Dictionary<string, object> props) { }
+		public void FinishPurchaseWithProductId(string result, string productId, string receipt, Dictionary<string, object> props) { }
+		public void AddEvent(string name, Dictionary<string, object> props) { }
+	}
+
+	public class KongStats
+	{
+		public void Submit(string name, long value) { }
+	}
+}
+
+public class KongJSGameObject
+{
+	public static bool IsKongAvailable { get; private set; }
+	public static bool HasCheckedForKong { get; private set; }
+	public static void KongAvailableCheck(GameObject receiver, string callback) { receiver.SendMessage(callback, false); }
+	public static void SetIsKongAvailable(object value) { IsKongAvailable = value is bool b && b; HasCheckedForKong = true; }
+}
