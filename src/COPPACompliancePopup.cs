@@ -91,11 +91,11 @@ public class COPPACompliancePopup : Popup
 				Application.OpenURL(legalURL + "/pages/conduct");
 			break;
 			case "privacy":
-				KongregateAPI.KongregateAPI.GetAPI().Mobile.OpenKongregateWindow("privacy");
+				KongregateAPI.GetAPI().Mobile.OpenKongregateWindow("privacy");
 				key = "privacy_policy_link";
 			break;
 			case "terms":
-				KongregateAPI.KongregateAPI.GetAPI().Mobile.OpenKongregateWindow("terms");
+				KongregateAPI.GetAPI().Mobile.OpenKongregateWindow("terms");
 				key = "tos_link";
 			break;
 		}

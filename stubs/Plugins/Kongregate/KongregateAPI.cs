@@ -1,14 +1,8 @@
 // Stand-in for the Kongregate SDK: the API exists but is never ready and the player is a guest; calls do nothing.
-// KongregateSDKScope.KongregateAPI lets the qualified form `KongregateAPI.KongregateAPI.GetAPI()` resolve to the same object.
 using System.Collections.Generic;
 using UnityEngine;
 
-public class KongregateSDKScope
-{
-	public static class KongregateAPI { public static global::KongregateAPI GetAPI() { return global::KongregateAPI.GetAPI(); } }
-}
-
-public class KongregateAPI : KongregateSDKScope
+public class KongregateAPI
 {
 	static readonly global::KongregateAPI api = new global::KongregateAPI();
 	public static global::KongregateAPI GetAPI() { return api; }
