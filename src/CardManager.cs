@@ -704,7 +704,7 @@ public class CardManager : GameManager
 
     public int CommanderLevelBaseXP(int Level)
     {
-        return 0;
+        return (_CommanderXPLevels.ContainsKey(Level)) ? _CommanderXPLevels[Level] : 0;
     }
 
     public int CommanderLevelMaxXP(int Level)

@@ -240,7 +240,7 @@ public class IAPDroidManager : IAPManager, IPurchaseManager
         if (error == TASK_AFFINITY_ERROR)
         {
             this.Reset();
-            Messenger<VerifyPurchaseResponse>.Broadcast("IAP_PURCHASE_SUCCESS", null);
+            _products = null; // the refresh after init queries the inventory again and verifies the owned purchase
         }
         else
         {

@@ -45,13 +45,13 @@ public class Managers : AbstractManagers
 			App = Find<AppManager>(), Analytics = Find<AnalyticsManager>(), Popup = Find<PopupManager>(), Find<DorvaDex.PopupManager>(),
 			Assets = Find<Synodex.AssetBundleManager>(), Audio = Find<AudioManager>(), Sprite = Find<SpriteManager>(),
 			Screen = Find<ScreenManager>(), Notification = Find<NotificationManager>(), Combat = Find<CombatManager>(),
-			Items = Find<ItemManager>(), Arena = Find<ArenaManager>(), Guild = Find<GuildManager>(), Achievement = Find<AchievementManager>(),
+			Items = Find<ItemManager>(), Arena = Find<ArenaManager>(), Achievement = Find<AchievementManager>(),
 			Find<EffectsManager>(), Find<ExperimentManager>(), Authentication = Find<AuthenticationManager>() });
 		// 2: needs the data files (Card, Combo, Tutorial, Mission, Events) or the credentials (Initialization sends init).
 		_groups.Add(new IManager[] { Card = Find<CardManager>(), Combo = Find<ComboManager>(), Tutorial = Find<TutorialManager>(),
 			Mission = Find<MissionManager>(), Events = Find<EventManager>(), Initialization = Find<InitializationManager>() });
-		// 3: reads the init reply.
-		_groups.Add(new IManager[] { Player = Find<PlayerManager>(), Deck = Find<DeckManager>(), Store = Find<StoreManager>(), IAP = Find<IAPDroidManager>() });
+		// 3: reads the init reply; Guild reads the player's id from the same reply, so it comes after Player.
+		_groups.Add(new IManager[] { Player = Find<PlayerManager>(), Guild = Find<GuildManager>(), Deck = Find<DeckManager>(), Store = Find<StoreManager>(), IAP = Find<IAPDroidManager>() });
 	}
 
 	void Start()

@@ -34,9 +34,7 @@ public class NotificationManager : GameManager
 			// notifTime is a delay in seconds from now, so the fire time is rebuilt as a local
 			// DateTime to test its hour.
 			var date = DateTime.Now.AddSeconds(notifTime);
-			// Hours 1 through 6 inclusive are shifted, so a fire time of 6:45 also moves, back to
-			// 6:00 on the same day.
-			if(date.Hour >= 1 && date.Hour <= 6)  //Don't ding people between 1am and 6am
+			if(date.Hour >= 1 && date.Hour < 6)  //Don't ding people between 1am and 6am
 			{
 				// The fire time moves to 6:00 on that same calendar day; for example a 2:30 fire
 				// time becomes 6:00, three and a half hours later.

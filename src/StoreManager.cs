@@ -114,7 +114,7 @@ public class StoreManager : GameManager
 	{
 		// A failed verification does nothing here, so the loading popup stays open and the
 		// callback is not called.
-		if (response != null && response.Response.Result)
+		if (response.Response.Result)
 		{
 			if (loading != null) loading.Message.text = "Success!";
 			Debug.LogWarning("IAP Purchase Success:");

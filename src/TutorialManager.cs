@@ -190,7 +190,7 @@ public class TutorialManager : GameManager
 
 		Debug.Log("Tutorial #" + TutorialID + " Step " + (StepIndex+1) + "/" + _Tutorials[TutorialID].Steps.Count);
 		TutorialStep step = _Tutorials[TutorialID].Steps[StepIndex];
-		if (step.Unhighlights is string[]) {
+		if (step.Unhighlights is List<string>) {
 			foreach (string targetName in step.Unhighlights) {
 				if (targetName == "all") { ClearAllHighlights(); break; }
 				ClearHighlight(targetName);
@@ -200,13 +200,13 @@ public class TutorialManager : GameManager
 
 		/* HIGHLIGHTS */
 		float delay = 0f; // highlight delay is needed to pass to another coroutine, like the drag hint so it starts after highlights are visible
-		if (step.Highlights is TutorialHighlight[]) {
+		if (step.Highlights is List<TutorialHighlight>) {
 			foreach (TutorialHighlight th in step.Highlights) {
 				delay = Mathf.Max(th.Delay, delay);
 				StartCoroutine(ShowHighlight(th));
 			}
 		}
-		if (step.Arrows is TutorialArrow[]) {
+		if (step.Arrows is List<TutorialArrow>) {
 			foreach (TutorialArrow arrow in step.Arrows) {
 				delay = Mathf.Max(arrow.Delay, delay);
 				StartCoroutine(ShowArrow(arrow));

@@ -60,6 +60,12 @@ public static class BootScene
 		popups.V2Container = new GameObject("V2Container");
 		popups.V2Background = new GameObject("V2Background").AddComponent<tk2dTiledSprite>();
 		popups.V2Blocker = new GameObject("V2Blocker");
+		popups.MessagePopupPrefab = Prefab<MessagePopup>(managers).gameObject;
+		popups.MessagePopupPrefab.GetComponent<MessagePopup>().Message = popups.MessagePopupPrefab.AddComponent<TextMeshPro>();
+		LoadingPopup loading = Prefab<LoadingPopup>(managers);
+		loading.Message = loading.gameObject.AddComponent<TextMeshPro>();
+		loading.LoadingWheel = loading.gameObject.AddComponent<tk2dSprite>();
+		popups.LoadingPopupPrefab = loading.gameObject;
 		TextMeshPro bundleText = new GameObject("BundleLoadingText").AddComponent<TextMeshPro>();
 		GameObject bundleProgress = new GameObject("BundleProgress");
 		bundleProgress.transform.SetParent(managers.transform);
@@ -82,6 +88,15 @@ public static class BootScene
 		managers.SetActive(true);
 		boot.SetActive(true);
 		return Startup;
+	}
+
+	// A prefab the scene references: an inactive object kept with the Managers object.
+	static T Prefab<T>(GameObject owner) where T : Component
+	{
+		GameObject prefab = new GameObject(typeof(T).Name);
+		prefab.SetActive(false);
+		prefab.transform.SetParent(owner.transform);
+		return prefab.AddComponent<T>();
 	}
 
 	public static bool AtHome { get { return SceneManager.GetActiveScene().name == HomeScene; } }

@@ -75,7 +75,8 @@ namespace Synodex {
 		public IEnumerator Coroutine_LoadAsset<T>(string name, CallbackAsset<T> callback) where T: UnityEngine.Object {
 			T asset = null;
 
-			// With no bundle, or while it is loading, the callback still runs, with a null asset.
+			// Waits for a load in progress; with no bundle the callback still runs, with a null asset.
+			while (loading) yield return null;
 			if (assetBundle != null && !loading) {
 				var request = assetBundle.LoadAssetAsync(name, typeof(T));
 				yield return new WaitUntil(() => request.isDone);

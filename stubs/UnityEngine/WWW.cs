@@ -77,7 +77,7 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
-		public void Unload(bool unloadAllLoadedObjects) { }
+		public void Unload(bool unloadAllLoadedObjects) { _destroyed = true; }
 		public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest { _done = true };
 	}
 	public class AssetBundleRequest : AsyncOperation { public Object asset => null; }

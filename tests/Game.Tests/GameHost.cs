@@ -1,5 +1,5 @@
 using System;
-using System.Collections;
+using System.Linq;
 using DorvaDex;
 using UnityEngine;
 using Xunit;
@@ -17,6 +17,7 @@ public static class GameHost
 		Shutdown();
 		if (newAccount) PlayerPrefs.DeleteAll();
 		BootScene.StartServer();
+		_from = Server.Requests.Count;
 		BootScene.Load();
 		Assert.True(EngineLoop.RunUntil(() => BootScene.AtHome && AbstractManagers.IsReady, 3000), "the home screen was not reached");
 		Run(20);
@@ -48,8 +49,11 @@ public static class GameHost
 		return response;
 	}
 
+	static int _from;
+
+	// How often the message was sent since this test's boot.
 	public static int Sent(string message)
 	{
-		return Server.Requests.FindAll(m => m == message).Count;
+		return Server.Requests.Skip(_from).Count(m => m == message);
 	}
 }

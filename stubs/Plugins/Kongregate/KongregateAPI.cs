@@ -1,4 +1,4 @@
-// Stand-in for the Kongregate SDK: the API exists but is never ready and the player is a guest; calls do nothing.
+// Stand-in for the Kongregate SDK: the API exists but is not ready unless a test sets Ready; the player is a guest; calls do nothing but keep the chat's character token.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,7 +6,8 @@ public class KongregateAPI
 {
 	static readonly global::KongregateAPI api = new global::KongregateAPI();
 	public static global::KongregateAPI GetAPI() { return api; }
-	public bool IsReady() { return false; }
+	public bool Ready;
+	public bool IsReady() { return Ready; }
 	public readonly KongServices Services = new KongServices();
 	public readonly KongMobile Mobile = new KongMobile();
 	public readonly KongAnalytics Analytics = new KongAnalytics();
@@ -19,7 +20,8 @@ public class KongregateAPI
 		public string GetGameAuthToken() { return ""; }
 		public string GetUsername() { return "Guest"; }
 		public bool HasUnreadGuildMessages() { return false; }
-		public void SetCharacterToken(string token) { }
+		public string CharacterToken;
+		public void SetCharacterToken(string token) { CharacterToken = token; }
 	}
 
 	public class KongMobile
