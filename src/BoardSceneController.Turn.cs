@@ -18,7 +18,8 @@ public partial class BoardSceneController
     }
 
     // With trample on, an attack that carries over is followed by a hit on the commander, which
-    // takes the commander's status from the attack.
+    // takes the commander's status from the attack; the attack itself no longer tramples, so the
+    // board does not show the hit twice.
     void InjectActions() {
         if (!Managers.Player.CombatTrample) return;
         List<ServiceCombatActionData> actions = CurrentTurn.Actions;
@@ -29,6 +30,7 @@ public partial class BoardSceneController
             trample.Targets.Add(attack.TrampleCardUID);
             trample.Status = attack.Status.FindAll(s => s.CardUID == attack.TrampleCardUID);
             attack.Status.RemoveAll(s => s.CardUID == attack.TrampleCardUID);
+            attack.Trample = 0;
             actions.Insert(i + 1, trample);
         }
     }

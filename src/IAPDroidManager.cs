@@ -239,8 +239,8 @@ public class IAPDroidManager : IAPManager, IPurchaseManager
 
         if (error == TASK_AFFINITY_ERROR)
         {
+            // After the reset, the inventory query verifies the owned purchase and broadcasts IAP_PURCHASE_SUCCESS with its reply.
             this.Reset();
-            _products = null; // the refresh after init queries the inventory again and verifies the owned purchase
         }
         else
         {

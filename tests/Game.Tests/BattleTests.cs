@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using System.Reflection;
-using DorvaDex;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,10 +10,119 @@ using Xunit;
 public class BattleTests
 {
 	[Fact]
-	public void Probe()
+	public void PlayCard_SendsHostBattleAndCardAndTheNewTurnsReachTheCombatData()
 	{
-		GameHost.Boot();
-		GameHost.Call<StartMissionResponse>(cb => Managers.Mission.StartMission(3, cb));
+		var data = StartMission3();
+		var updated = new List<ServiceCombatData>();
+		_MessengerCallbacks.Callback<ServiceCombatData> listener = d => updated.Add(d);
+		Messenger<ServiceCombatData>.AddListener("COMBAT_UPDATED", listener);
+		try { Assert.True(GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(0, 3, cb)).Response.Result); }
+		finally { Messenger<ServiceCombatData>.RemoveListener("COMBAT_UPDATED", listener); }
+		var form = GameHost.Server.LastForm("playCard");
+		Assert.Equal(Managers.Authentication.UserID, form["host_id"]);
+		Assert.Equal("5001", form["battle_id"]);
+		Assert.Equal("3", form["card_uid"]);
+		Assert.False(form.ContainsKey("card_uid2"));
+		Assert.Same(Managers.Combat.CombatData, updated.Single());
+		Assert.NotSame(data, Managers.Combat.CombatData);
+		Assert.Equal(3, Managers.Combat.CombatData.Turns[0].Plays.Single().CardUID);
+	}
+
+	[Fact]
+	public void Combo_GetComboResultMatchesEitherOrderAndPlayingItSendsBothCards()
+	{
+		StartMission3();
+		ServiceComboCardData combo = Managers.Combat.GetComboResult(2, 1);
+		Assert.Same(combo, Managers.Combat.GetComboResult(1, 2));
+		Assert.Same(combo, Managers.Combat.GetBestComboResultForCard(2));
+		Assert.Null(Managers.Combat.GetComboResult(1, 3));
+		Assert.True(GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(1, 2, cb)).Response.Result);
+		var form = GameHost.Server.LastForm("playCard");
+		Assert.Equal("1", form["card_uid"]);
+		Assert.Equal("2", form["card_uid2"]);
+		var play = Managers.Combat.CombatData.Turns[0].Plays.Single();
+		Assert.Equal(combo.CardID, Managers.Combat.GetCombatCardData(play.CardUID).CardID);
+	}
+
+	[Fact]
+	public void SkipPlayCard_SendsPlayCardWithSkipAndNoCard()
+	{
+		StartMission3();
+		Assert.True(GameHost.Call<PlayCardResponse>(cb => Managers.Combat.SkipPlayCard(cb)).Response.Result);
+		var form = GameHost.Server.LastForm("playCard");
+		Assert.Equal("True", form["skip"]);
+		Assert.Equal("5001", form["battle_id"]);
+		Assert.False(form.ContainsKey("card_uid"));
+		Assert.False(Managers.Combat.CombatData.Turns[0].HasPlays);
+	}
+
+	[Fact]
+	public void ForfeitBattle_SendsForfeitBattleAndTheBattleEndsLost()
+	{
+		StartMission3();
+		var r = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.ForfeitBattle(cb));
+		Assert.Equal(1, GameHost.Sent("forfeitBattle"));
+		Assert.True(r.BattleData.IsLoser);
+		Assert.True(Managers.Combat.CombatData.HasOutcome);
+		Assert.False(Managers.Combat.CombatData.IsWinner);
+		Assert.True(Managers.Combat.CombatData.Turns.Last().OutcomeLoss);
+	}
+
+	[Fact]
+	public void BattleEnd_AWonBattlePaysTheRewardsAndUnlocksTheNextMission()
+	{
+		StartMission3();
+		int money = Managers.Player.SoftCurrency;
+		Assert.Null(Managers.Mission.UnlockedMissionData(4));
+		GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(1, 0, cb));
+		var r = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(4, 0, cb));
+		Assert.True(r.BattleData.IsWinner);
+		ServiceRewardData reward = Managers.Combat.CombatData.Rewards.Single();
+		Assert.Equal(money + reward.SoftCurrency, Managers.Player.SoftCurrency);
+		Assert.Equal(new[] { 7 }, reward.Cards);
+		Assert.Equal(7, Managers.Deck.GetCard(11).CardID);
+		Assert.Equal(4, Managers.Mission.UnlockedMissionID);
+		Assert.Equal(1, Managers.Mission.UnlockedMissionData(4).CampaignID);
+		Assert.Equal(3, Managers.Mission.IncreasedMissionMastery);
+		Assert.Equal(2, Managers.Mission.UnlockedMissionData(3).Level);
+	}
+
+	[Fact]
+	public void TurnOrder_TurnsFollowTheirKeysTheAttackerHasTheOddOnesAndTheOutcomeLandsOnTheLast()
+	{
+		ServiceCombatData start = StartMission3();
+		Assert.True(start.HostIsAttacker);
+		Assert.Equal(new[] { 0, 1 }, start.Turns.Select(t => t.Turn));
+		Assert.Equal(new[] { 1, 2, 3 }, start.Turns[1].Draws.Select(d => d.CardUID));
+		var turns = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(1, 0, cb)).BattleData.Turns;
+		Assert.Equal(new[] { 1, 2, 3 }, turns.Select(t => t.Turn));
+		Assert.Contains(start.AttackDeck, c => c.CardUID == turns[0].Plays.Single().CardUID);
+		Assert.Contains(start.DefendDeck, c => c.CardUID == turns[1].Plays.Single().CardUID);
+		Assert.Equal(new[] { 4 }, turns[2].Draws.Select(d => d.CardUID));
+		Assert.False(turns.Any(t => t.HasOutcome));
+		var end = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(4, 0, cb)).BattleData.Turns;
+		Assert.Equal(3, end.Single().Turn);
+		Assert.True(end.Single().OutcomeWin);
+	}
+
+	[Fact]
+	public void PlayCard_InABattleThatDoesNotExistGivesResultFalseAndKeepsTheCombatData()
+	{
+		var data = StartMission3();
+		GiveMessagePopup();
+		data.BattleID = 9999;
+		var r = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(1, 0, cb));
+		Assert.False(r.Response.Result);
+		Assert.Null(r.BattleData);
+		Assert.Equal("9999", GameHost.Server.LastForm("playCard")["battle_id"]);
+		Assert.Same(data, Managers.Combat.CombatData);
+		Assert.Equal(new[] { 0, 1 }, data.Turns.Select(t => t.Turn));
+	}
+
+	[Fact]
+	public void TurnLoop_RunsTheTurnsOfAPlayedBattleToTheVictory()
+	{
+		StartMission3();
 		BoardSceneController board = null;
 		Action<Scene, LoadSceneMode> load = (s, m) => { if (s.name == "CombatScreen") board = LoadCombatScreen(); };
 		SceneManager.sceneLoaded += load;
@@ -22,30 +130,49 @@ public class BattleTests
 		{
 			Managers.Screen.NavigateTo(TScreen.Combat);
 			GameHost.RunUntil(() => board != null, "no combat screen");
-			var view = board.board.GetComponent<BoardView>();
-			GameHost.RunUntil(() => board.IsWaitingForPlayer && view.HandEnabled, "no turn for the player");
-			view.StartCoroutine(view.SelectCard(1, 0));
-			GameHost.Run(30);
-			var hf = typeof(BoardView).GetField("hand", BindingFlags.NonPublic | BindingFlags.Instance);
-			Console.WriteLine("HAND " + string.Join(",", ((List<GameObject>)hf.GetValue(view)).Select(g => g.GetComponent<CardView>().cardUID + ":" + g.GetComponent<CardView>().banner)) + " combo=" + view.ComboUI.activeSelf + " c1=" + typeof(BoardView).GetField("card1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view));
-			view.PlayCard();
-			board.skipTurn();
-			GameHost.Run(5);
-			Console.WriteLine("PROBE1 " + string.Join(",", GameHost.Server.Requests.Skip(GameHost.Server.Requests.Count - 3)) + " " + string.Join(",", GameHost.Server.LastForm("playCard") ?? new Dictionary<string,string>()));
-			GameHost.RunUntil(() => board.IsWaitingForPlayer && view.HandEnabled, "no second turn for the player");
-			view.StartCoroutine(view.SelectCard(4, 0));
-			GameHost.Run(30);
-			view.PlayCard();
-			board.skipTurn();
-			GameHost.Run(1500);
+			BoardView view = board.board.GetComponent<BoardView>();
+			PlayWhenAsked(board, view, 1, 2);
+			Assert.Equal("2", GameHost.Server.LastForm("playCard")["card_uid2"]);
+			PlayWhenAsked(board, view, 4);
+			GameHost.RunUntil(() => !Managers.Screen.TouchEnabled, "no end of game");
+			Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
+			GameHost.RunUntil(() => board.VictoryPopup.IsVisible, "no victory");
+			Assert.Equal(2, GameHost.Sent("playCard"));
 		}
 		finally { SceneManager.sceneLoaded -= load; }
-		var f = typeof(BoardSceneController).GetField("_currentPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-		var t = typeof(BoardSceneController).GetField("_currentTurn", BindingFlags.NonPublic | BindingFlags.Instance);
-		Console.WriteLine("PROBE phase=" + f.GetValue(board) + " turn=" + t.GetValue(board) + " exc=" + UnityEngine.Debug.ExceptionCount);
 	}
 
-	// The CombatScreen scene's objects as the engine would create them: the references the scripts use, with no art.
+	// The player picks cards from the hand, plays them and skips the animations.
+	static void PlayWhenAsked(BoardSceneController board, BoardView view, params int[] cardUIDs)
+	{
+		GameHost.RunUntil(() => board.IsWaitingForPlayer && view.HandEnabled, "no turn for the player");
+		int sent = GameHost.Sent("playCard");
+		foreach (int uid in cardUIDs)
+		{
+			view.StartCoroutine(view.SelectCard(uid));
+			GameHost.Run(30);
+		}
+		view.PlayCard();
+		board.skipTurn();
+		GameHost.RunUntil(() => GameHost.Sent("playCard") > sent, "no card played");
+	}
+
+	static ServiceCombatData StartMission3()
+	{
+		GameHost.Boot();
+		Assert.True(GameHost.Call<StartMissionResponse>(cb => Managers.Mission.StartMission(3, cb)).Response.Result);
+		return Managers.Combat.CombatData;
+	}
+
+	static void GiveMessagePopup()
+	{
+		var o = new GameObject("MessagePopup");
+		o.SetActive(false);
+		o.AddComponent<MessagePopup>().Message = o.AddComponent<TextMeshPro>();
+		Managers.Popup.MessagePopupPrefab = o;
+	}
+
+	// The CombatScreen scene's objects as the engine creates them: every inspector reference set, no art.
 	static BoardSceneController LoadCombatScreen()
 	{
 		var root = new GameObject("BoardSceneController");
@@ -61,16 +188,14 @@ public class BattleTests
 		Child(view.Background, "Overlay", typeof(tk2dSlicedSprite));
 		Child(view.SkipButton.upStateGO.transform, "Frame", typeof(tk2dSlicedSprite));
 		Child(view.SpeedButton.upStateGO.transform, "Frame", typeof(tk2dSlicedSprite));
-		var reward = Part(null, "RewardPopup", typeof(RewardPopup));
-		reward.SetActive(false);
-		Resources.Provide("Prefabs/Popups/RewardPopup", reward);
 		root.SetActive(true);
 		return c;
 	}
 
+	// The components the scripts look for on an inspector reference, beyond the field's own type.
 	static readonly Dictionary<string, Type[]> Parts = new Dictionary<string, Type[]>
 	{
-		["CardPrefab"] = new[] { typeof(CardViewFull), typeof(tk2dUIItem), typeof(tk2dUIDragItem) },
+		["CardPrefab"] = new[] { typeof(CardViewFull), typeof(tk2dUIItem), typeof(tk2dUIDragItem), typeof(Fader) },
 		["ComboResultCard"] = new[] { typeof(CardViewFull), typeof(tk2dUIItem) },
 		["PlayResultCard"] = new[] { typeof(CardViewFull) },
 		["PlayLeftCard"] = new[] { typeof(CardViewFull) },
@@ -85,7 +210,6 @@ public class BattleTests
 		["SkipButton"] = new[] { typeof(tk2dUIItem) },
 		["SpeedButton"] = new[] { typeof(tk2dUIItem) },
 		["FXLandingDust"] = new[] { typeof(ParticleSystem) },
-		["FXCardDeath"] = new[] { typeof(ParticleSystem) },
 		["CardInfoPopupPrefab"] = new[] { typeof(CardInfoPopup) },
 	};
 
@@ -95,10 +219,7 @@ public class BattleTests
 		go.transform.SetParent(parent);
 		Type[] more;
 		foreach (var t in (Parts.TryGetValue(name, out more) ? types.Concat(more) : types).Append(typeof(BoxCollider)).Append(typeof(MeshRenderer)))
-		{
-			var added = go.GetComponent(t) ?? go.AddComponent(t);
-			if (added is MonoBehaviour mb) Fill(mb);
-		}
+			if ((go.GetComponent(t) ?? go.AddComponent(t)) is MonoBehaviour mb) Fill(mb);
 		return go;
 	}
 
@@ -113,6 +234,7 @@ public class BattleTests
 		if (type != null) t.gameObject.AddComponent(type);
 	}
 
+	// Sets every empty object reference (and array of them) to a new object carrying the field's type, or a sprite.
 	static void Fill(MonoBehaviour c)
 	{
 		foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -121,7 +243,7 @@ public class BattleTests
 			if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || f.GetValue(c) != null) continue;
 			Func<string, object> make = n =>
 			{
-				var go = Part(c.transform, n, typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform) ? new[] { t } : new[] { typeof(tk2dSprite) });
+				var go = Part(c.transform, n, typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform) ? t : typeof(tk2dSprite));
 				return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.GetComponent(t);
 			};
 			if (!f.FieldType.IsArray) { f.SetValue(c, make(f.Name)); continue; }

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+	[Fact]
+	public void StartMission_SendsStartMissionAndItsBattleReachesCombatManager()
+	{
+		GameHost.Boot();
+		var started = new List<ServiceCombatData>();
+		_MessengerCallbacks.Callback<ServiceCombatData> listener = d => started.Add(d);
+		Messenger<ServiceCombatData>.AddListener("COMBAT_STARTED", listener);
+		try { Assert.True(GameHost.Call<StartMissionResponse>(cb => Managers.Mission.StartMission(3, cb)).Response.Result); }
+		finally { Messenger<ServiceCombatData>.RemoveListener("COMBAT_STARTED", listener); }
+		Assert.Equal("3", GameHost.Server.LastForm("startMission")["mission_id"]);
+		ServiceCombatData battle = Managers.Combat.CombatData;
+		Assert.Same(battle, started.Single());
+		Assert.Equal(3, battle.MissionID);
+		Assert.Equal(5001, battle.BattleID);
+		Assert.Equal(Managers.Authentication.UserID, battle.HostID.ToString());
+		Assert.Equal(new[] { 1, 2, 3, 4, 5 }, battle.AttackDeck.Select(c => c.CardUID));
+		Assert.Equal(new[] { 101, 102, 103 }, battle.DefendDeck.Select(c => c.CardUID));
+		Assert.Equal(7, Managers.Combat.GetCombatCardData(101).CardID);
+		Assert.Equal(3, Managers.Mission.LastMissionID);
+	}
+
+	[Fact]
+	public void MapLocks_AnswerFromTheProgressAndAnUnknownMissionIsLockedAndDoesNotStart()
+	{
+		GameHost.Boot();
+		MissionManager missions = Managers.Mission;
+		Assert.False(missions.IsCampaignLocked(1));
+		Assert.True(missions.IsCampaignLocked(2));
+		Assert.Equal(1, missions.UnlockedMissionData(3).Level);
+		Assert.Null(missions.UnlockedMissionData(4));
+		Assert.Equal(0, missions.UnlockedMissionID);
+
+		Assert.Null(missions.GetMission(99));
+		Assert.Null(missions.UnlockedMissionData(99));
+		Assert.True(missions.IsCampaignLocked(99));
+		Assert.Empty(missions.CampaignMissions(99));
+		GiveMessagePopup();
+		var r = GameHost.Call<StartMissionResponse>(cb => missions.StartMission(99, cb));
+		Assert.False(r.Response.Result);
+		Assert.Null(Managers.Combat.CombatData);
+	}
+
+	static void GiveMessagePopup()
+	{
+		var o = new GameObject("MessagePopup");
+		o.SetActive(false);
+		o.AddComponent<MessagePopup>().Message = o.AddComponent<TextMeshPro>();
+		Managers.Popup.MessagePopupPrefab = o;
+	}
+}

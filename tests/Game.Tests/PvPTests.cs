@@ -1,0 +1,72 @@
+using Xunit;
+
+public class PvPTests
+{
+	[Fact]
+	public void GetArenaOpponent_SendsGetHuntingTargetsAndSetsTheOpponentAndStanding()
+	{
+		GameHost.Boot();
+		Managers.Arena.GetArenaOpponent();
+		GameHost.RunUntil(() => Managers.Arena.PVPOpponent != null, "no opponent");
+		Assert.Equal(1, GameHost.Sent("getHuntingTargets"));
+		Assert.Equal(2001, Managers.Arena.PVPOpponent.UserID);
+		Assert.Equal(2, Managers.Arena.PlayerPvPData.Level);
+		Assert.Equal(300, Managers.Arena.PlayerPvPLevelData.MaxPoints);
+	}
+
+	[Fact]
+	public void RefreshArenaOpponent_SendsRefreshHuntingTargetsAndReplacesTheOpponent()
+	{
+		GameHost.Boot();
+		var r = GameHost.Call<RefreshArenaOpponentResponse>(cb => Managers.Arena.RefreshArenaOpponent(cb));
+		Assert.Equal(1, GameHost.Sent("refreshHuntingTargets"));
+		Assert.Equal(2002, r.OpponentID);
+		Assert.Equal(2002, Managers.Arena.PVPOpponent.UserID);
+	}
+
+	[Fact]
+	public void StartArenaBattle_SendsStartHuntingBattleAndItsBattleReachesCombatManager()
+	{
+		GameHost.Boot();
+		GameHost.Call<GetArenaOpponentResponse>(cb => Managers.Arena.GetArenaOpponent(cb));
+		Assert.True(GameHost.Call<StartArenaBattleResponse>(cb => Managers.Arena.StartArenaBattle(cb)).Response.Result);
+		Assert.Equal("2001", GameHost.Server.LastForm("startHuntingBattle")["target_user_id"]);
+		ServiceCombatData battle = Managers.Combat.CombatData;
+		Assert.Equal(5002, battle.BattleID);
+		Assert.True(battle.IsPVP);
+		Assert.True(battle.IsArenaBattle);
+		Assert.Equal("Rival Rita", battle.EnemyName);
+	}
+
+	[Fact]
+	public void Rankings_GlobalAndLocalSendGetRankingsAndAreReusedUntilTheirUpdateTime()
+	{
+		GameHost.Boot();
+		var global = GameHost.Call<GetRankingsResponse>(cb => Managers.Arena.GetGlobalRankings(cb));
+		Assert.Equal("pvpGlobal", GameHost.Server.LastForm("getRankings")["ranking_id"]);
+		Assert.Equal(3, global.Rankings.Count);
+		Assert.Same(global, GameHost.Call<GetRankingsResponse>(cb => Managers.Arena.GetGlobalRankings(cb)));
+		Assert.Equal(1, GameHost.Sent("getRankings"));
+		var local = GameHost.Call<GetRankingsResponse>(cb => Managers.Arena.GetLocalRankings(cb));
+		Assert.Equal("pvpLocal", GameHost.Server.LastForm("getRankings")["ranking_id"]);
+		Assert.NotSame(global, local);
+		Assert.Same(local, GameHost.Call<GetRankingsResponse>(cb => Managers.Arena.GetLocalRankings(cb)));
+		Assert.Equal(2, GameHost.Sent("getRankings"));
+	}
+
+	[Fact]
+	public void RankRules_RankDataTierAndPointsFollowTheCumulativeRankTable()
+	{
+		GameHost.Boot();
+		ArenaManager arena = Managers.Arena;
+		Assert.Equal(1, arena.GetRankData(0).Id);
+		Assert.Equal(4, arena.GetRankData(9).Id);
+		Assert.Equal(1, arena.GetTierForPoints(0));
+		Assert.Equal(1, arena.GetTierForPoints(99));
+		Assert.Equal(2, arena.GetTierForPoints(100));
+		Assert.Equal(4, arena.GetTierForPoints(999));
+		Assert.Equal(200, arena.GetPoints(2, 0.5f));
+		Assert.Equal(100, arena.GetPoints(1, 1f));
+		Assert.Equal(320, arena.GetPoints(3, 20));
+	}
+}
