@@ -2,6 +2,7 @@ using System;
 using DorvaDex;
 using UnityEngine;
 using Xunit;
+using static TestPrefabs;
 
 // The account jobs after the start: refresh, options, name and age, reset, profile and version.
 public partial class AccountTests
@@ -196,23 +197,5 @@ public partial class AccountTests
 		popup.Show();
 		GameHost.RunUntil(() => popup.State == Popup.TState.Visible, "options not shown");
 		return popup;
-	}
-
-	// A prefab: an active object kept on an inactive shelf, so only its copies come alive.
-	static GameObject Prefab<T>(Action<T> refs) where T : Component
-	{
-		GameObject shelf = new GameObject("Prefabs");
-		shelf.SetActive(false);
-		GameObject go = new GameObject(typeof(T).Name);
-		go.transform.SetParent(shelf.transform);
-		refs(go.AddComponent<T>());
-		return go;
-	}
-
-	static C Part<C>(Component parent, string name) where C : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(parent.transform);
-		return go.GetComponent<C>() ?? go.AddComponent<C>();
 	}
 }

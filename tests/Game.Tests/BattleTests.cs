@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static TestPrefabs;
 
 public class BattleTests
 {
@@ -109,7 +109,6 @@ public class BattleTests
 	public void PlayCard_InABattleThatDoesNotExistGivesResultFalseAndKeepsTheCombatData()
 	{
 		var data = StartMission3();
-		GiveMessagePopup();
 		data.BattleID = 9999;
 		var r = GameHost.Call<PlayCardResponse>(cb => Managers.Combat.PlayCard(1, 0, cb));
 		Assert.False(r.Response.Result);
@@ -120,9 +119,10 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void TurnLoop_RunsTheTurnsOfAPlayedBattleToTheVictory()
+	public void TurnLoop_RunsTheTurnsOfAPlayedBattleThroughVictoryAndRewardsToTheMap()
 	{
 		StartMission3();
+		ProvideRewardPopup();
 		BoardSceneController board = null;
 		Action<Scene, LoadSceneMode> load = (s, m) => { if (s.name == "CombatScreen") board = LoadCombatScreen(); };
 		SceneManager.sceneLoaded += load;
@@ -138,6 +138,13 @@ public class BattleTests
 			Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 			GameHost.RunUntil(() => board.VictoryPopup.IsVisible, "no victory");
 			Assert.Equal(2, GameHost.Sent("playCard"));
+			// The victory popup closes itself; the rewards follow, and continuing goes on to the map.
+			RewardPopup reward = null;
+			GameHost.RunUntil(() => (reward = UnityEngine.Object.FindObjectOfType<RewardPopup>()) && reward.IsTouchEnabled && reward.ContinueContainer.activeSelf, "no rewards");
+			Assert.Equal(5, reward.ScrollArea.contentContainer.transform.childCount); // XP, coins, salvage, leader XP, card 7
+			reward.OnContinue();
+			GameHost.RunUntil(() => Managers.Screen.CurrentScreen == TScreen.Map, "no map after the rewards");
+			Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 		}
 		finally { SceneManager.sceneLoaded -= load; }
 	}
@@ -164,13 +171,6 @@ public class BattleTests
 		return Managers.Combat.CombatData;
 	}
 
-	static void GiveMessagePopup()
-	{
-		var o = new GameObject("MessagePopup");
-		o.SetActive(false);
-		o.AddComponent<MessagePopup>().Message = o.AddComponent<TextMeshPro>();
-		Managers.Popup.MessagePopupPrefab = o;
-	}
 
 	// The CombatScreen scene's objects as the engine creates them: every inspector reference set, no art.
 	static BoardSceneController LoadCombatScreen()
@@ -192,37 +192,6 @@ public class BattleTests
 		return c;
 	}
 
-	// The components the scripts look for on an inspector reference, beyond the field's own type.
-	static readonly Dictionary<string, Type[]> Parts = new Dictionary<string, Type[]>
-	{
-		["CardPrefab"] = new[] { typeof(CardViewFull), typeof(tk2dUIItem), typeof(tk2dUIDragItem), typeof(Fader) },
-		["ComboResultCard"] = new[] { typeof(CardViewFull), typeof(tk2dUIItem) },
-		["PlayResultCard"] = new[] { typeof(CardViewFull) },
-		["PlayLeftCard"] = new[] { typeof(CardViewFull) },
-		["PlayRightCard"] = new[] { typeof(CardViewFull) },
-		["PlayerPortrait"] = new[] { typeof(LeaderPortrait) },
-		["OpponentPortrait"] = new[] { typeof(LeaderPortrait) },
-		["PlayerHealth"] = new[] { typeof(tk2dUIProgressBar) },
-		["OpponentHealth"] = new[] { typeof(tk2dUIProgressBar) },
-		["PlayerDeckCount"] = new[] { typeof(TextMeshPro) },
-		["OpponentDeckCount"] = new[] { typeof(TextMeshPro) },
-		["Scroller"] = new[] { typeof(tk2dUIItem) },
-		["SkipButton"] = new[] { typeof(tk2dUIItem) },
-		["SpeedButton"] = new[] { typeof(tk2dUIItem) },
-		["FXLandingDust"] = new[] { typeof(ParticleSystem) },
-		["CardInfoPopupPrefab"] = new[] { typeof(CardInfoPopup) },
-	};
-
-	static GameObject Part(Transform parent, string name, params Type[] types)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent);
-		Type[] more;
-		foreach (var t in (Parts.TryGetValue(name, out more) ? types.Concat(more) : types).Append(typeof(BoxCollider)).Append(typeof(MeshRenderer)))
-			if ((go.GetComponent(t) ?? go.AddComponent(t)) is MonoBehaviour mb) Fill(mb);
-		return go;
-	}
-
 	static void Child(Transform t, string path, Type type = null)
 	{
 		foreach (string n in path.Split('/'))
@@ -232,24 +201,5 @@ public class BattleTests
 			t = next;
 		}
 		if (type != null) t.gameObject.AddComponent(type);
-	}
-
-	// Sets every empty object reference (and array of them) to a new object carrying the field's type, or a sprite.
-	static void Fill(MonoBehaviour c)
-	{
-		foreach (var f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-		{
-			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (!typeof(UnityEngine.Object).IsAssignableFrom(t) || f.GetValue(c) != null) continue;
-			Func<string, object> make = n =>
-			{
-				var go = Part(c.transform, n, typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Transform) ? t : typeof(tk2dSprite));
-				return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : go.GetComponent(t);
-			};
-			if (!f.FieldType.IsArray) { f.SetValue(c, make(f.Name)); continue; }
-			var a = Array.CreateInstance(t, 6);
-			for (int i = 0; i < a.Length; i++) a.SetValue(make(f.Name + i), i);
-			f.SetValue(c, a);
-		}
 	}
 }

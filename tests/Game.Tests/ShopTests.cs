@@ -5,15 +5,21 @@ using Xunit;
 public class ShopTests
 {
 	[Fact]
-	public void BuyItem_WithCoinsSendsItemCostAndTypeAndTakesCurrencyAndUnitsFromTheReply()
+	public void BuyItem_WithCoinsSendsItemCostAndTypeTakesTheReplyAndBroadcastsStorePurchase()
 	{
 		GameHost.Boot();
-		Managers.Store.BuyItem(Managers.Store.GetStoreItemByID(1), "shop", null);
-		GameHost.RunUntil(() => Managers.Player.SoftCurrency == 4500, "the reply's coins were not taken");
+		TestPrefabs.ProvideRewardPopup();
+		ServiceStoreItemData item = Managers.Store.GetStoreItemByID(1), bought = null;
+		_MessengerCallbacks.Callback<ServiceStoreItemData> listener = i => bought = i;
+		Messenger<ServiceStoreItemData>.AddListener("STORE_PURCHASE", listener);
+		try { Assert.True(GameHost.Call<PurchasableItemResponse>(cb => Managers.Store.BuyItem(item, "shop", cb)).Response.Result); }
+		finally { Messenger<ServiceStoreItemData>.RemoveListener("STORE_PURCHASE", listener); }
+		Assert.Same(item, bought);
+		Assert.Equal(4500, Managers.Player.SoftCurrency);
 		var form = GameHost.Server.LastForm("buyStoreItem");
 		Assert.Equal(("1", "500", "2"), (form["item_id"], form["expected_cost"], form["cost_type"]));
 		Assert.Equal(3, Managers.Deck.GetCard(11).CardID);
-		// STORE_PURCHASE follows the reward popup, whose prefab is not loadable here.
+		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
 	[Fact]
@@ -102,18 +108,19 @@ public class ShopTests
 	public void IAPPurchase_PaidSendsTheReceiptToVerifyAndGrantsTheReply()
 	{
 		GameHost.Boot();
+		TestPrefabs.ProvideRewardPopup();
 		GoogleIAB.TestPurchasesSucceed = true;
-		try
-		{
-			Managers.Store.BuyItem(Managers.Store.GetStoreItemByID(4), "shop", null);
-			GameHost.RunUntil(() => Managers.Player.HardCurrency == 200, "the reply's gems were not granted");
-		}
+		PurchasableItemResponse r;
+		try { r = GameHost.Call<PurchasableItemResponse>(cb => Managers.Store.BuyItem(Managers.Store.GetStoreItemByID(4), "shop", cb)); }
 		finally { GoogleIAB.TestPurchasesSucceed = false; }
 		var form = GameHost.Server.LastForm("verifyPurchase");
 		Assert.Contains("Droid", form["platform"]);
 		Assert.Contains("\"productId\":\"gems_small\"", form["receipt_data"]);
 		Assert.StartsWith("test-signature-", form["signature"]);
-		// StoreManager's listener gets the reply, then stops at the reward popup, whose prefab is not loadable here.
+		// StoreManager's listener hands the verifyPurchase reply to the purchase callback.
+		Assert.Equal((true, 4, 100), (r.Response.Result, ((VerifyPurchaseResponse)r).item_id, r.hc));
+		Assert.Equal(200, Managers.Player.HardCurrency);
+		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestPrefabs;
 
 // The tutorial jobs: steps from the tutorial data file, the starter pack, the skip and the free upgrade card.
 public partial class AccountTests
