@@ -135,16 +135,6 @@ public partial class AccountTests
 	}
 
 	[Fact]
-	public void GetPlayerProfile_UnknownUserGivesTheCallbackTheFailedResult()
-	{
-		GameHost.Boot();
-		GetUserProfileResponse r = GameHost.Call<GetUserProfileResponse>(cb => Managers.Player.GetPlayerProfile(9999, cb));
-		Assert.False(r.Response.Result);
-		Assert.Null(r.UserData);
-		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
-	}
-
-	[Fact]
 	public void GetVersion_StoresTheVersionBeforeBroadcastingVersionUpdated()
 	{
 		GameHost.Boot();

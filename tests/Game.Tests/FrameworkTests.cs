@@ -36,6 +36,7 @@ public class FrameworkTests
 		Assert.Equal("Unknown target_user_id: 999", r.Response.ResultMessage);
 		Assert.Null(r.UserData);
 		Assert.Contains(Object.FindObjectsOfType<MessagePopup>(), p => p.Message.text == r.Response.ResultMessage);
+		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
 	[Fact]
