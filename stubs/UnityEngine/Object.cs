@@ -86,6 +86,12 @@ namespace UnityEngine
 						for (int i = 0; i < b.Length; i++) if (b.GetValue(i) is Object e && map.TryGetValue(e, out var m)) { b.SetValue(m, i); ch = true; }
 						if (ch) f.SetValue(c, b);
 					}
+					else if (v is System.Collections.IList l && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+					{
+						var b = (System.Collections.IList)Activator.CreateInstance(v.GetType());
+						foreach (var e in l) b.Add(e is Object eo && map.TryGetValue(eo, out var m) ? m : e);
+						f.SetValue(c, b);
+					}
 				}
 		}
 
