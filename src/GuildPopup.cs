@@ -152,6 +152,7 @@ public class GuildPopup : Popup
                 break;
         }
 
+        this.GuildNameInputField.Text = Managers.Guild.Guild.Name;
         this.GreetingInputField.Text = Managers.Guild.Guild.Message;
 
         // If the guild's icon is not in GuildIcons, FindIndex returns -1.

@@ -170,6 +170,25 @@ public class GuildTests
 		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
+	[Fact]
+	public void GuildPopupSaveSettings_GreetingOnlyChangedKeepsTheGuildsName()
+	{
+		GameHost.Boot();
+		CreateAsThePopupDoes("Oaks", 0, "Hello", 1);
+		GuildPopup popup = Managers.Popup.Load<GuildPopup>(TestPrefabs.Prefab<GuildPopup>(p =>
+		{
+			p.BadgePrefab = TestPrefabs.Prefab<tk2dUIToggleButton>(b => { foreach (var s in new[] { "On", "Off" }) TestPrefabs.Part<tk2dSprite>(TestPrefabs.Part<Transform>(b, s), "Badge"); });
+			TestPrefabs.Fill(p);
+		})).Init();
+		popup.Show();
+		popup.GreetingInputField.Text = "Welcome";
+		bool done = false;
+		Managers.Popup.StartCoroutine(Then(popup.SaveSettings(), () => done = true));
+		GameHost.RunUntil(() => done, "settings not sent");
+		var form = GameHost.Server.LastForm("setGuildSettings");
+		Assert.Equal(("Oaks", "Welcome"), (form["name"], form["text"]));
+	}
+
 	// As CreateGuildPopup.CreateGuild: create, then send the settings when a guild came back.
 	static void CreateAsThePopupDoes(string name, int recruitmentStatus, string message, int iconId)
 	{
