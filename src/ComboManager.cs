@@ -175,15 +175,15 @@ public class ComboManager : GameManager {
 	/// <summary>
 	/// Gets the currently researched combos
 	/// </summary>
-	/// <returns>The dictionary whose key is the research task index and value is the researched combo</returns>
+	/// <returns>The dictionary whose key is the research slot index and value is the researched combo</returns>
 	public Dictionary<int, Combo> GetResearchedCombos () {
-		// Keyed by task Index, so two research tasks sharing an Index would make Add throw. The
+		// Keyed by Slot, so two research tasks sharing a Slot would make Add throw. The
 		// value is null when a task's cards match no recipe.
 		var combos = new Dictionary<int, Combo>();
 		if (AbstractManagers.IsReady) {
 			foreach (var item in Managers.Player.taskData) {
 				if (item.Type == ServiceUserTaskData.TYPE_RESEARCH) {
-					combos.Add(item.Index, GetComboResult(item.TaskID1, item.TaskID2));
+					combos.Add(item.Slot, GetComboResult(item.TaskID1, item.TaskID2));
 				}
 			}
 		}

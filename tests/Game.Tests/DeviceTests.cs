@@ -64,6 +64,16 @@ public class DeviceTests
 	}
 
 	[Fact]
+	public void Pause_SchedulesResearchCompleteForAResearchWhoseTaskIndexIsNotItsSlot()
+	{
+		GameHost.Boot();
+		ResearchEndsAt(DateTime.Now.AddHours(1), 12, 2);
+		EngineLoop.Broadcast("OnApplicationPause", true);
+		AssertFiresIn("Research Complete!", 3600);
+		Assert.StartsWith("Your Bramble + Thistle research is complete!", EtceteraAndroid.ScheduledNotifications.Single(n => n.title == "Research Complete!").subtitle);
+	}
+
+	[Fact]
 	public void AssetBundles_LoadFromTheAssetUrlThroughTheWWWManager()
 	{
 		GameHost.Boot();
@@ -91,10 +101,10 @@ public class DeviceTests
 		return GameHost.Server.LastForm("recordEvent");
 	}
 
-	static void ResearchEndsAt(DateTime end)
+	static void ResearchEndsAt(DateTime end, int taskIndex = 1, int slot = 1)
 	{
 		long endTime = AbstractManagers.GameTime.seconds + (long)(end - DateTime.Now).TotalSeconds;
-		AbstractManagers.DispatchAPIResponse(new JSONObject("{\"user_tasks\": [{\"task_type\": 1, \"task_index\": 1, \"slot_index\": 1, \"task_id_1\": 3, \"task_id_2\": 4, \"end_time\": " + endTime + "}]}"));
+		AbstractManagers.DispatchAPIResponse(new JSONObject("{\"user_tasks\": [{\"task_type\": 1, \"task_index\": " + taskIndex + ", \"slot_index\": " + slot + ", \"task_id_1\": 3, \"task_id_2\": 4, \"end_time\": " + endTime + "}]}"));
 		Managers.Notification.ScheduleOnPauseNotifications();
 	}
 
