@@ -240,6 +240,7 @@ public class IAPDroidManager : IAPManager, IPurchaseManager
         if (error == TASK_AFFINITY_ERROR)
         {
             // After the reset, the inventory query verifies the owned purchase and broadcasts IAP_PURCHASE_SUCCESS with its reply.
+            _products = null;
             this.Reset();
         }
         else

@@ -123,6 +123,19 @@ public class ShopTests
 		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
+	[Fact]
+	public void IAPPurchase_TaskAffinityErrorVerifiesTheOwnedPurchaseFromTheInventory()
+	{
+		GameHost.Boot();
+		TestPrefabs.ProvideRewardPopup();
+		GoogleIAB.TestTaskAffinityError = true;
+		PurchasableItemResponse r;
+		try { r = GameHost.Call<PurchasableItemResponse>(cb => Managers.Store.BuyItem(Managers.Store.GetStoreItemByID(4), "shop", cb)); }
+		finally { GoogleIAB.TestTaskAffinityError = false; }
+		Assert.Contains("\"productId\":\"gems_small\"", GameHost.Server.LastForm("verifyPurchase")["receipt_data"]);
+		Assert.Equal((true, 4, 200), (r.Response.Result, ((VerifyPurchaseResponse)r).item_id, Managers.Player.HardCurrency));
+	}
+
 
 	static bool Shown(string text)
 	{

@@ -1,6 +1,7 @@
 // Stand-in for Prime31 Google IAB: billing answers unpaid. Events arrive on the next frame (from a hidden GoogleIABManager object).
 // TEST HOOK: GoogleIAB.TestPurchasesSucceed (default false, set only by code, e.g. a test) makes purchaseProduct succeed;
-// otherwise every purchase raises purchaseFailedEvent. queryInventory answers a GoogleSkuInfo per requested sku and no purchases.
+// GoogleIAB.TestTaskAffinityError (default false) makes purchaseProduct own the product and fail with billing's task-affinity error;
+// otherwise every purchase raises purchaseFailedEvent. queryInventory answers a GoogleSkuInfo per requested sku and the owned purchases.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,7 +20,7 @@ public class GoogleSkuInfo
 
 public static class GoogleIAB
 {
-	public static bool TestPurchasesSucceed;
+	public static bool TestPurchasesSucceed, TestTaskAffinityError;
 	public const string UnpaidError = "Purchase failed: billing is not available (stand-in)";
 	static readonly Dictionary<string, GooglePurchase> owned = new Dictionary<string, GooglePurchase>();
 	static int orders;
@@ -32,16 +33,17 @@ public static class GoogleIAB
 	{
 		var infos = new List<GoogleSkuInfo>();
 		foreach (var s in skus) infos.Add(new GoogleSkuInfo { productId = s });
-		GoogleIABManager.Post(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(), infos));
+		GoogleIABManager.Post(() => GoogleIABManager.queryInventorySucceededEvent?.Invoke(new List<GooglePurchase>(owned.Values), infos));
 	}
 
 	public static void purchaseProduct(string sku)
 	{
-		if (!TestPurchasesSucceed) { GoogleIABManager.Post(() => GoogleIABManager.purchaseFailedEvent?.Invoke(UnpaidError)); return; }
+		if (!TestPurchasesSucceed && !TestTaskAffinityError) { GoogleIABManager.Post(() => GoogleIABManager.purchaseFailedEvent?.Invoke(UnpaidError)); return; }
 		int n = ++orders;
 		var p = new GooglePurchase { productId = sku, signature = "test-signature-" + n,
 			originalJson = "{\"orderId\":\"test-order-" + n + "\",\"productId\":\"" + sku + "\",\"purchaseToken\":\"test-token-" + n + "\"}" };
 		owned[sku] = p;
+		if (TestTaskAffinityError) { GoogleIABManager.Post(() => GoogleIABManager.purchaseFailedEvent?.Invoke("Null data in IAB result (response: -1002:Bad response received)")); return; }
 		GoogleIABManager.Post(() => { GoogleIABManager.purchaseCompleteAwaitingVerificationEvent?.Invoke(p.originalJson, p.signature); GoogleIABManager.purchaseSucceededEvent?.Invoke(p); });
 	}
 
