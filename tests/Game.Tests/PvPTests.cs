@@ -1,4 +1,8 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using static TestPrefabs;
 
 public class PvPTests
 {
@@ -6,8 +10,7 @@ public class PvPTests
 	public void GetArenaOpponent_SendsGetHuntingTargetsAndSetsTheOpponentAndStanding()
 	{
 		GameHost.Boot();
-		Managers.Arena.GetArenaOpponent();
-		GameHost.RunUntil(() => Managers.Arena.PVPOpponent != null, "no opponent");
+		GameHost.Call<GetArenaOpponentResponse>(cb => Managers.Arena.GetArenaOpponent(cb));
 		Assert.Equal(1, GameHost.Sent("getHuntingTargets"));
 		Assert.Equal(2001, Managers.Arena.PVPOpponent.UserID);
 		Assert.Equal(2, Managers.Arena.PlayerPvPData.Level);
@@ -68,5 +71,43 @@ public class PvPTests
 		Assert.Equal(200, arena.GetPoints(2, 0.5f));
 		Assert.Equal(100, arena.GetPoints(1, 1f));
 		Assert.Equal(320, arena.GetPoints(3, 20));
+	}
+
+	[Fact]
+	public void ArenaFirstVisit_BuildsTheFightPopupWithTheInitOpponentAndFightAttacksIt()
+	{
+		GameHost.Boot();
+		PvPSceneController screen = OpenArena();
+		screen.ShowFightPopup();
+		PvPOpponentPopup popup = UnityEngine.Object.FindObjectOfType<PvPOpponentPopup>();
+		Assert.Equal("Rival Ri...", popup.OpponentNameText.text);
+		popup.OnFight();
+		GameHost.RunUntil(() => GameHost.Sent("startHuntingBattle") == 1, "no battle");
+		Assert.Equal("2001", GameHost.Server.LastForm("startHuntingBattle")["target_user_id"]);
+	}
+
+	// The PvPScreen scene's object as the engine creates it on load: inspector references set, popup prefabs with their parts, no art.
+	static PvPSceneController OpenArena()
+	{
+		PvPSceneController screen = null;
+		Action<Scene, LoadSceneMode> load = (s, m) =>
+		{
+			if (s.name != "PvPScreen") return;
+			var root = new GameObject("PvPSceneController");
+			root.SetActive(false);
+			screen = root.AddComponent<PvPSceneController>();
+			screen.FightPopupPrefab = Prefab<PvPOpponentPopup>(Fill);
+			screen.LeaderboardPopupPrefab = Prefab<PvPLeaderboardPopup>(p => { p.LeaderboardEntryPrefab = Prefab<tk2dUILayout>(l => Fill(l.gameObject.AddComponent<LeaderboardEntryView>())); p.PVPRewardPrefab = Prefab<tk2dUILayout>(l => Fill(l.gameObject.AddComponent<LeaderIsland>())); Fill(p); });
+			Fill(screen);
+			root.SetActive(true);
+		};
+		SceneManager.sceneLoaded += load;
+		try
+		{
+			Managers.Screen.NavigateTo(TScreen.PvP);
+			GameHost.RunUntil(() => Managers.Screen.CurrentScreen == TScreen.PvP && screen != null, "no arena screen");
+		}
+		finally { SceneManager.sceneLoaded -= load; }
+		return screen;
 	}
 }
