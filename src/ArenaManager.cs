@@ -68,6 +68,7 @@ public class ArenaManager : GameManager
             if( oppList.Count > 0 )
             {
                 PVPOpponent = oppList[ 0 ];
+                Messenger.Broadcast( "HUNTING_RIVALS_UPDATED" );
             }
             else
             {

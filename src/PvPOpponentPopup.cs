@@ -93,7 +93,6 @@ public class PvPOpponentPopup : Popup
 
         Opponent = Managers.Arena.PVPOpponent;
 
-        // Opponent must be assigned before this call, since it reads every opponent field.
         OnOpponentUpdate();
 
         return this;
@@ -226,6 +225,7 @@ public class PvPOpponentPopup : Popup
 
     void OnOpponentUpdate()
     {
+        Opponent = Managers.Arena.PVPOpponent;
         string name = Opponent.Name;
         if (name.Length > 9)
         {

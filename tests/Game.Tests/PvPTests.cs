@@ -86,6 +86,20 @@ public class PvPTests
 		Assert.Equal("2001", GameHost.Server.LastForm("startHuntingBattle")["target_user_id"]);
 	}
 
+	[Fact]
+	public void ArenaOpponentPopup_FollowsANewOpponentFromAReplyAndFightAttacksIt()
+	{
+		GameHost.Boot();
+		PvPSceneController screen = OpenArena();
+		screen.ShowFightPopup();
+		PvPOpponentPopup popup = UnityEngine.Object.FindObjectOfType<PvPOpponentPopup>();
+		GameHost.Call<RefreshArenaOpponentResponse>(cb => Managers.Arena.RefreshArenaOpponent(cb));
+		Assert.Equal("Rival Rex", popup.OpponentNameText.text);
+		popup.OnFight();
+		GameHost.RunUntil(() => GameHost.Sent("startHuntingBattle") == 1, "no battle");
+		Assert.Equal("2002", GameHost.Server.LastForm("startHuntingBattle")["target_user_id"]);
+	}
+
 	// The PvPScreen scene's object as the engine creates it on load: inspector references set, popup prefabs with their parts, no art.
 	static PvPSceneController OpenArena()
 	{
