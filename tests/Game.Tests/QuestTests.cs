@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using DorvaDex;
 using DorvaDex.Data;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
+using static TestPrefabs;
 
 public class QuestTests
 {
@@ -84,6 +86,34 @@ public class QuestTests
 		Managers.Achievement.recordPvpLeaderboard(7);
 		Assert.Equal(new[] { 300.0, 60, 30, 20, 15, 12, 100, 80, 7 }, reports.Sent.Select(s => Math.Round(s.Value, 3)));
 		Assert.Equal(9, reports.Sent.Select(s => s.Key).Distinct().Count());
+	}
+
+	[Fact]
+	public void QuestsPopup_OpensAgainAfterClosingWithItsOwnRows()
+	{
+		GameHost.Boot();
+		Resources.Provide("Prefabs/Popups/QuestsPopup", Prefab<QuestsPopup>(p =>
+		{
+			p.QuestsScroller = Part<tk2dUIScrollableArea>(p, "Scroller");
+			p.QuestsScroller.contentContainer = Part<Transform>(p.QuestsScroller, "Content").gameObject;
+			p.QuestsContainer = Part<tk2dUILayoutContainerSizer>(p.QuestsScroller.contentContainer.transform, "Quests");
+			p.QuestPrefab = p.SubQuestPrefab = Prefab<QuestView>(v =>
+			{
+				v.gameObject.AddComponent<tk2dUILayout>();
+				v.XPPrefab = v.PackPrefab = v.SoftCurrencyPrefab = v.InkPrefab = v.CardPrefab = Prefab<tk2dSprite>(s => Part<TextMeshPro>(s, "Text"));
+				Fill(v);
+			});
+		}));
+		for (int i = 0; i < 2; i++)
+		{
+			Managers.Achievement.ShowQuestsPopup();
+			QuestsPopup popup = UnityEngine.Object.FindObjectOfType<QuestsPopup>();
+			GameHost.RunUntil(() => popup.State == Popup.TState.Visible, "quests not shown");
+			Assert.Equal(new[] { 1, 2, 3, 4 }, popup.QuestsContainer.layoutItems.Select(r => r.gameObj.GetComponent<QuestView>().questID));
+			popup.Hide();
+			GameHost.RunUntil(() => !popup, "quests not closed");
+		}
+		Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
 	}
 
 	// The sign-in stand-in with a switch to sign in, keeping what it was sent.
