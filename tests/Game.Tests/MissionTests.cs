@@ -1,8 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
+using static TestPrefabs;
 
 public class MissionTests
 {
@@ -46,6 +49,51 @@ public class MissionTests
 		var r = GameHost.Call<StartMissionResponse>(cb => missions.StartMission(99, cb));
 		Assert.False(r.Response.Result);
 		Assert.Null(Managers.Combat.CombatData);
+	}
+
+	[Fact]
+	public void Map_OpensWithTheMissionsMasteryAndTheBossPopupsStartSendsTheTappedMission()
+	{
+		GameHost.Boot();
+		MapSceneController map = null;
+		bool ready = false;
+		Callback onReady = () => ready = true;
+		Action<Scene, LoadSceneMode> load = (s, m) => { if (s.name == "MapScreen") map = LoadMapScreen(); };
+		SceneManager.sceneLoaded += load;
+		Messenger.AddListener("SCENE_READY", onReady);
+		try
+		{
+			Managers.Screen.NavigateTo(TScreen.Map);
+			GameHost.RunUntil(() => ready, "the map was not ready");
+			MapNodeView[] nodes = map.Scroller.CurrentCampaignView.Nodes;
+			Assert.Equal(new[] { 1, 1, 0 }, nodes.Take(3).Select(n => n.Mastery));
+			nodes[1].OnAction();
+			GameHost.RunUntil(() => map.BossSelectPopup.State == Popup.TState.Visible, "no boss popup");
+			Assert.Equal(0, UnityEngine.Debug.ExceptionCount);
+			map.BossSelectPopup.OnStartBattle();
+			GameHost.RunUntil(() => GameHost.Sent("startMission") == 1, "no startMission");
+			Assert.Equal("2", GameHost.Server.LastForm("startMission")["mission_id"]);
+		}
+		finally { SceneManager.sceneLoaded -= load; Messenger.RemoveListener("SCENE_READY", onReady); }
+	}
+
+	// The MapScreen scene's objects as the engine creates them: every inspector reference set, no art.
+	static MapSceneController LoadMapScreen()
+	{
+		var root = new GameObject("MapSceneController");
+		root.SetActive(false);
+		var c = root.AddComponent<MapSceneController>();
+		Fill(c);
+		c.Scroller.CampaignViews = c.Scroller.CampaignViews.Take(3).ToArray(); // three campaign views of five nodes
+		foreach (MapCampaignView v in c.Scroller.CampaignViews) v.Nodes = v.Nodes.Take(5).ToArray();
+		c.BossSelectPopup.Rewards.MissionRewardPrefab = Prefab<MissionReward>(r =>
+		{
+			r.gameObject.AddComponent<tk2dUILayout>();
+			r.CardSprite = Part(r.transform, "CardSprite", typeof(CardViewFull), typeof(tk2dUIItem)).GetComponent<CardViewFull>();
+			Fill(r);
+		});
+		root.SetActive(true);
+		return c;
 	}
 
 	static void GiveMessagePopup()
