@@ -1,7 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using TMPro;
+using UnityEngine;
 using Xunit;
+using static TestPrefabs;
 
 public class DeckTests
 {
@@ -128,6 +131,19 @@ public class DeckTests
 		Assert.Null(deck.GetCard(6));
 		Assert.Null(deck.GetCard(10));
 		Assert.Equal(sp, Managers.Player.SalvagePoints);
+	}
+
+	[Fact]
+	public void RecyclePopup_ShowsTheSumOfTheUnitsRecycleValues()
+	{
+		GameHost.Boot();
+		DeckManager deck = Managers.Deck;
+		ConfirmRecyclePopup popup = Managers.Popup.Load<ConfirmRecyclePopup>(Prefab<ConfirmRecyclePopup>(p =>
+		{
+			p.SalvagePointsText = Part<TextMeshPro>(p, "SalvagePoints");
+			p.CardScroller = Part(p.transform, "CardScroller", typeof(CardScrollerViewNew), typeof(RectTransform)).GetComponent<CardScrollerViewNew>();
+		})).Init(new List<ServiceDeckCardData> { deck.GetCard(6), deck.GetCard(7) });
+		Assert.Equal("+" + (RecycleValue(6) + RecycleValue(7)), popup.SalvagePointsText.text);
 	}
 
 	[Fact]
