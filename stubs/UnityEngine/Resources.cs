@@ -23,7 +23,7 @@ namespace UnityEngine
 		static readonly string[] _textExt = { ".txt", ".json", ".xml", ".bytes", ".csv" };
 		internal static void ClearCache() => _cache.Clear();
 		// A test stands in for an asset shipped under Resources/ (a prefab) until the next EngineLoop.Reset.
-		public static void Provide(string path, Object asset) => _cache[(path, asset.GetType())] = asset;
+		public static void Provide(string path, Object asset) => _cache[(path, asset.GetType())] = _cache[(path, typeof(Object))] = asset;
 		public static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 		public static Object Load(string path) => Load(path, typeof(Object));

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestPrefabs;
@@ -42,6 +43,33 @@ public partial class AccountTests
 		GameHost.RunUntil(() => GameHost.Sent("skipTutorial") == 1, "skipTutorial not sent");
 		Assert.True(Managers.Tutorial.IsTutorialComplete(1));
 		Assert.False(Managers.Tutorial.EventTriggered("sceneOpen", "HomeScreen"));
+	}
+
+	[Fact]
+	public void LeaderSelect_TheChosenStarterPacksLeaderBecomesTheDeckAndStartingCommander()
+	{
+		GameHost.Boot();
+		foreach (int pick in new[] { 1, 0 })
+		{
+			LeaderSelectView view = Object.Instantiate(Prefab<LeaderSelectView>(v =>
+			{
+				v.Leaders = Enumerable.Range(0, 2).Select(i => Part<tk2dUIItem>(v, "Leader" + i)).Select(leader =>
+				{
+					Transform graphics = Part<Transform>(leader, "Graphics");
+					Part<tk2dSprite>(graphics, "Portrait"); Part<tk2dSprite>(graphics, "Frame"); Part<TMPro.TextMeshPro>(Part<Transform>(graphics, "NameFrame"), "Name");
+					return leader.gameObject;
+				}).ToList();
+				v.OKButton = Part<tk2dUIItem>(v, "OK").gameObject;
+				v.SkipButton = Part<tk2dUIItem>(v, "Skip").gameObject;
+			})).GetComponent<LeaderSelectView>();
+			PlayerPrefs.DeleteKey("starting_commander");
+			view.SelectLeader(view.Leaders[pick].GetComponent<tk2dUIItem>());
+			view.ConfirmAndClose(view.OKButton.GetComponent<tk2dUIItem>());
+			GameHost.RunUntil(() => Managers.Deck.GetStartingCommanderID() != 0, "no starting commander");
+			Assert.Equal((pick + 1).ToString(), GameHost.Server.LastForm("selectStarterPack")["pack_id"]);
+			Assert.Equal(1001 + pick, Managers.Deck.CurrentDeckCommander.CardID);
+			Assert.Equal(1001 + pick, Managers.Deck.GetStartingCommanderID());
+		}
 	}
 
 	[Fact]
