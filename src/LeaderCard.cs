@@ -120,8 +120,8 @@ public class LeaderCard : MonoBehaviour
     }
 
     /// <summary>
-    /// A click handler wins; otherwise a locked card shows its requirement and an unlocked card
-    /// selects.
+    /// A click handler wins; otherwise a locked card shows its requirement, a leader the player
+    /// does not own goes to the purchase callback and an owned one selects.
     /// </summary>
     public void OnClick()
     {
@@ -132,6 +132,10 @@ public class LeaderCard : MonoBehaviour
         else if(IsLocked)
         {
             Managers.Popup.Message("Reach Arena Level " + unlockData.PVPLevelReq + " to unlock this leader.");
+        }
+        else if (!Managers.Deck.GetUnlockedCommanders().Exists(x => x.CardID == model.ID))
+        {
+            if (_OnPurchase != null) { _OnPurchase(); }
         }
         else if (_OnSelect != null)
         {

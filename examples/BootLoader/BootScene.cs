@@ -62,6 +62,7 @@ public static class BootScene
 		popups.V2Blocker = new GameObject("V2Blocker");
 		popups.MessagePopupPrefab = Prefab<MessagePopup>(managers).gameObject;
 		popups.MessagePopupPrefab.GetComponent<MessagePopup>().Message = popups.MessagePopupPrefab.AddComponent<TextMeshPro>();
+		popups.MessagePopupPrefab.GetComponent<MessagePopup>().Stackable = true;
 		LoadingPopup loading = Prefab<LoadingPopup>(managers);
 		loading.Message = loading.gameObject.AddComponent<TextMeshPro>();
 		loading.LoadingWheel = loading.gameObject.AddComponent<tk2dSprite>();

@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
+using static TestPrefabs;
 
 public class DeckTests
 {
@@ -170,6 +172,45 @@ public class DeckTests
 		Assert.False(deck.IsFusionAvailable(deck.GetCommander(1001)));
 	}
 
+	[Fact]
+	public void BuyLeader_TapOnAnUnownedLeaderSendsBuyHeroSelectsItAndClosingSavesIt()
+	{
+		GameHost.Boot();
+		LeaderSelectPopup popup = OpenLeaderPopup();
+		Leader(popup, 1003).OnClick();
+		GameHost.RunUntil(() => Messages().Contains("You got a new hero!"), "no message");
+		GameHost.Run(10);
+		Assert.Equal("1003", GameHost.Server.LastForm("buyHero")["hero_id"]);
+		Assert.Equal(1003, popup.Leaders.SelectedLeader.model.ID);
+		Assert.True(popup.IsVisible);
+		var bought = Managers.Deck.GetCommander(1003);
+		Assert.True(bought.IsUnlocked);
+		popup.Hide();
+		GameHost.RunUntil(() => Managers.Deck.GetCommander(1003) != bought, "no reply to the save");
+		Assert.Equal("1003", GameHost.Server.LastForm("setDeckCommander")["commander_id"]);
+		Assert.Equal(1003, Managers.Deck.CurrentDeckCommander.CardID);
+		Assert.True(Managers.Deck.GetCommander(1003).IsUnlocked);
+		GameHost.Call<SetDeckResponse>(cb => Managers.Deck.SaveDeck(Managers.Deck.CurrentDeckID, cb));
+		Assert.Equal(1003, Managers.Deck.CurrentDeckCommander.CardID);
+		Assert.True(Managers.Deck.GetCommander(1003).IsUnlocked);
+	}
+
+	[Fact]
+	public void BuyLeader_AnOwnedLeaderIsOnlySelectedAndTooFewCoinsSendNothing()
+	{
+		GameHost.Boot();
+		LeaderSelectPopup popup = OpenLeaderPopup();
+		Leader(popup, 1002).OnClick();
+		Assert.Equal(1002, Managers.Deck.CurrentDeckCommander.CardID);
+		Managers.Player.UserData.SoftCurrency = 1000;
+		Managers.Player.UpdateUserData(Managers.Player.UserData);
+		Leader(popup, 1003).OnClick();
+		GameHost.Run(10);
+		Assert.Equal(new[] { "Not enough coins to get this hero." }, Messages());
+		Assert.Equal(1002, Managers.Deck.CurrentDeckCommander.CardID);
+		Assert.Equal(0, GameHost.Sent("buyHero"));
+	}
+
 	static int[] DeckUnits()
 	{
 		return Managers.Deck.CurrentDeckCards.Select(c => c.UnitIndex).OrderBy(i => i).ToArray();
@@ -181,6 +222,36 @@ public class DeckTests
 		return Managers.Card.GetCardRecycleValue(card.BaseCard.Rarity, card.Level);
 	}
 
+
+	// The leader popup as the deck screen opens it, from its prefab and the leader card prefab its list copies.
+	static LeaderSelectPopup OpenLeaderPopup()
+	{
+		Resources.Provide("Prefabs/LeaderCard", Prefab<LeaderCard>(Fill));
+		Resources.Provide("Prefabs/Popups/LeaderSelectPopup", Prefab<LeaderSelectPopup>(p =>
+		{
+			p.Skills = Enumerable.Range(0, 3).Select(i => Part<Transform>(p, "Skill" + i)).Select(t =>
+			{
+				Part<tk2dSprite>(t, "Icon"); Part<Transform>(t, "Modifier"); Part<TMPro.TextMeshPro>(t, "TitleText"); Part<TMPro.TextMeshPro>(t, "BodyText");
+				return t.gameObject;
+			}).ToArray();
+			Fill(p);
+		}));
+		LeaderSelectPopup popup = Managers.Popup.Load<LeaderSelectPopup>().Init();
+		popup.DontDestroyOnHide = true;
+		popup.Show();
+		GameHost.RunUntil(() => popup.State == Popup.TState.Visible, "leader popup not shown");
+		return popup;
+	}
+
+	static LeaderCard Leader(LeaderSelectPopup popup, int id)
+	{
+		return popup.Leaders.GetComponentsInChildren<LeaderCard>().Single(c => c.model.ID == id);
+	}
+
+	static string[] Messages()
+	{
+		return UnityEngine.Object.FindObjectsOfType<MessagePopup>().Select(m => m.Message.text).ToArray();
+	}
 
 	static IEnumerator FuseFromCaller(List<string> steps)
 	{

@@ -121,6 +121,32 @@ public class GuildTests
 	}
 
 	[Fact]
+	public void InviteFromGuildPopup_TheMessageSitsOverTheInvitePopupSoNoInviteStaysQueued()
+	{
+		GameHost.Boot();
+		CreateAsThePopupDoes("Oaks", 0, "", 1);
+		GuildPopup guild = Managers.Popup.Load<GuildPopup>(TestPrefabs.Prefab<GuildPopup>(p =>
+		{
+			p.BadgePrefab = TestPrefabs.Prefab<tk2dUIToggleButton>(b => { foreach (var s in new[] { "On", "Off" }) TestPrefabs.Part<tk2dSprite>(TestPrefabs.Part<Transform>(b, s), "Badge"); });
+			p.InviteToGuildPopupPrefab = TestPrefabs.Prefab<InviteToGuildPopup>(i => i.PlayerIdInputField = TestPrefabs.Part<tk2dUITextInput>(i, "PlayerId"));
+			TestPrefabs.Fill(p);
+		})).Init();
+		guild.Show();
+		foreach (string id in new[] { "2001", "2002" })
+		{
+			guild.ShowInvitePopup();
+			GameHost.Run(10);
+			InviteToGuildPopup invite = UnityEngine.Object.FindObjectOfType<InviteToGuildPopup>();
+			invite.PlayerIdInputField.Text = id;
+			invite.OnInvite();
+			GameHost.Run(60);
+		}
+		Assert.Equal(new[] { 2001, 2002 }, Managers.Guild.Guild.Invites.Select(x => x.UserID));
+		Assert.True(guild.IsVisible);
+		Assert.True(Managers.Popup.queueIsEmpty);
+	}
+
+	[Fact]
 	public void GuildFeed_EachEntryReadsItsActivityType()
 	{
 		GameHost.Boot();
