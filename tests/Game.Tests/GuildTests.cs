@@ -125,13 +125,7 @@ public class GuildTests
 	{
 		GameHost.Boot();
 		CreateAsThePopupDoes("Oaks", 0, "", 1);
-		GuildPopup guild = Managers.Popup.Load<GuildPopup>(TestPrefabs.Prefab<GuildPopup>(p =>
-		{
-			p.BadgePrefab = TestPrefabs.Prefab<tk2dUIToggleButton>(b => { foreach (var s in new[] { "On", "Off" }) TestPrefabs.Part<tk2dSprite>(TestPrefabs.Part<Transform>(b, s), "Badge"); });
-			p.InviteToGuildPopupPrefab = TestPrefabs.Prefab<InviteToGuildPopup>(i => i.PlayerIdInputField = TestPrefabs.Part<tk2dUITextInput>(i, "PlayerId"));
-			TestPrefabs.Fill(p);
-		})).Init();
-		guild.Show();
+		GuildPopup guild = ShowGuildPopup();
 		foreach (string id in new[] { "2001", "2002" })
 		{
 			guild.ShowInvitePopup();
@@ -201,18 +195,26 @@ public class GuildTests
 	{
 		GameHost.Boot();
 		CreateAsThePopupDoes("Oaks", 0, "Hello", 1);
-		GuildPopup popup = Managers.Popup.Load<GuildPopup>(TestPrefabs.Prefab<GuildPopup>(p =>
-		{
-			p.BadgePrefab = TestPrefabs.Prefab<tk2dUIToggleButton>(b => { foreach (var s in new[] { "On", "Off" }) TestPrefabs.Part<tk2dSprite>(TestPrefabs.Part<Transform>(b, s), "Badge"); });
-			TestPrefabs.Fill(p);
-		})).Init();
-		popup.Show();
+		GuildPopup popup = ShowGuildPopup();
 		popup.GreetingInputField.Text = "Welcome";
 		bool done = false;
 		Managers.Popup.StartCoroutine(Then(popup.SaveSettings(), () => done = true));
 		GameHost.RunUntil(() => done, "settings not sent");
 		var form = GameHost.Server.LastForm("setGuildSettings");
 		Assert.Equal(("Oaks", "Welcome"), (form["name"], form["text"]));
+	}
+
+	// The guild popup as the home screen opens it: its badge and invite prefabs with the parts they are read through.
+	static GuildPopup ShowGuildPopup()
+	{
+		GuildPopup popup = Managers.Popup.Load<GuildPopup>(TestPrefabs.Prefab<GuildPopup>(p =>
+		{
+			p.BadgePrefab = TestPrefabs.Prefab<tk2dUIToggleButton>(b => { foreach (var s in new[] { "On", "Off" }) TestPrefabs.Part<tk2dSprite>(TestPrefabs.Part<Transform>(b, s), "Badge"); });
+			p.InviteToGuildPopupPrefab = TestPrefabs.Prefab<InviteToGuildPopup>(i => i.PlayerIdInputField = TestPrefabs.Part<tk2dUITextInput>(i, "PlayerId"));
+			TestPrefabs.Fill(p);
+		})).Init();
+		popup.Show();
+		return popup;
 	}
 
 	// As CreateGuildPopup.CreateGuild: create, then send the settings when a guild came back.
