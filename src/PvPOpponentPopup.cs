@@ -193,8 +193,8 @@ public class PvPOpponentPopup : Popup
             if (res.Response.Result)
             {
                 Opponent = res.Opponent;
-                // The animation swaps the displayed data midway, so the new opponent is shown only
-                // once the island is off screen.
+                // The reply's HUNTING_RIVALS_UPDATED has already shown the new opponent; the
+                // animation slides the island out and in and redraws it midway.
                 StartCoroutine(AnimateOpponentUpdate());
                 if (_OnRefresh != null)
                 {
