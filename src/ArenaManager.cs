@@ -263,9 +263,8 @@ public class ArenaManager : GameManager
 
     public int GetMaxPoints( int PVPLevel )
     {
-        // This adds the base of PVPLevel-1 to the cumulative MaxPoints, so the result is larger
-        // than the rank's own MaxPoints once PVPLevel is above 2.
-        return GetRankData( PVPLevel ).MaxPoints + GetBasePoints( PVPLevel - 1 );
+        // MaxPoints is cumulative, so it is already the point total at which this rank ends.
+        return GetRankData( PVPLevel ).MaxPoints;
     }
 
     /// <summary>
