@@ -705,6 +705,7 @@ public partial class BoardSceneController : MonoBehaviour
         } else if (IsPlayerTurn && !_combatData.HasOutcome && _currentTurn == LastTurn.Turn) // always pause if last turn
           {
             _paused = true;
+            if (_cardPlayedInCurrentPhase) yield break;
             
             if(Managers.Player.AutoPilotSetting) {
                 if (boardView.skipActions) {
