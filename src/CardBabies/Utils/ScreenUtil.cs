@@ -98,7 +98,7 @@ namespace CardBabies.Utils
             //loop and format based on line width
             for (int i = 0; i < words.Length; i++)
             {
-                if (lineLength >= maxChars)
+                if (lineLength > 0 && lineLength + words[i].Trim().Length > maxChars)
                 {
                     outString += "\n";
                     lineLength = 0;
@@ -108,7 +108,7 @@ namespace CardBabies.Utils
                 outString += words[i].Trim() + " ";
 
                 // update current line length
-                lineLength += words[i].Trim().Length;
+                lineLength += words[i].Trim().Length + 1;
             }
 
             return outString;
@@ -143,8 +143,7 @@ namespace CardBabies.Utils
         public static T PickComponent<T>(Vector2 screenPos, Camera camera = null, bool topHit = false)
             where T : MonoBehaviour
         {
-            // With topHit only the first element of RaycastAll is examined, and Unity does not
-            // guarantee that array is sorted by distance.
+            // With topHit only the nearest hit of RaycastAll is examined.
             if (camera == null)
             {
                 camera = Camera.main;
@@ -152,6 +151,8 @@ namespace CardBabies.Utils
 
             Ray ray = camera.ScreenPointToRay(screenPos);
             RaycastHit[] hits = Physics.RaycastAll(ray);
+
+            Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 
             int i = 0;
             T hitComponent = null;
@@ -203,11 +204,13 @@ namespace CardBabies.Utils
             Ray ray = camera.ScreenPointToRay(screenPos);
             RaycastHit[] hits = Physics.RaycastAll(ray);
 
+            Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+
             int i = 0;
 
             while (i < hits.Length)
             {
-                // Same as PickComponent: topHit checks only the first element of the unsorted
+                // Same as PickComponent: topHit checks only the nearest hit of the sorted
                 // RaycastAll result.
                 if (topHit && i > 0)
                 {
