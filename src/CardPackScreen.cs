@@ -38,9 +38,9 @@ public class CardPackScreen : MonoBehaviour
     IEnumerator ShowRandomScreen()
     {
         // Random.Range with ints excludes the max, giving 0 to NumScreenImages-1. With
-        // NumScreenImages at 1 or less this loop never ends once currentScreenIndex matches.
+        // NumScreenImages at 1 or less there is only one choice, so the loop is skipped.
         int randomScreenIndex = Mathf.FloorToInt(Random.Range(0, NumScreenImages));
-        while (randomScreenIndex == currentScreenIndex)
+        while (NumScreenImages > 1 && randomScreenIndex == currentScreenIndex)
         {
             randomScreenIndex = Mathf.FloorToInt(Random.Range(0, NumScreenImages));
         }
