@@ -402,6 +402,12 @@ public class CardScrollerViewNew: MonoBehaviour
 
             _needsReload = false;
         }
+        else if( Mathf.Abs( _scrollX - _lastScrollX ) >= _cardWidth )
+        {
+            // A jump of a card width or more can skip past the edge slots, so every view is
+            // hidden and the visible ones are set up again below.
+            _cards.ForEach( delegate( CardViewFull c ) { c.gameObject.SetActive(false); } );
+        }
 
         float center = -_containerWidth / 2;
         // Indices of the first and last card slots that overlap the visible area. Example: card
@@ -594,7 +600,9 @@ public class CardScrollerViewNew: MonoBehaviour
         _scrollX = Mathf.Clamp( _dragStartScrollX - (localPos.x - _dragStartPos.x), 0, _maxScrollX );
         
         _scrollSpeed = 0;
-        _scrollSpeed = Mathf.Clamp( (_scrollX - oldScrollX) / (Time.time - _lastDragTime), -_maxSpeed, _maxSpeed );
+        float dragDeltaTime = Time.time - _lastDragTime;
+        if( dragDeltaTime > 0 )
+            _scrollSpeed = Mathf.Clamp( (_scrollX - oldScrollX) / dragDeltaTime, -_maxSpeed, _maxSpeed );
 		
         _lastDragTime = Time.time;
 
