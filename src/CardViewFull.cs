@@ -899,7 +899,7 @@ public class CardViewFull : CardView
 				break;
 			case Banner.learnedCombo:
 				InDeckBanner.SetActive(false);
-				NeedsResearchBanner.SetActive(true);
+				NeedsResearchBanner.SetActive(false);
 				LearnedComboBanner.SetActive(true);
 				NoComboBanner.SetActive(false);
 				break;
