@@ -211,6 +211,7 @@ public class CharacterSpeechPopup : Popup {
         }
 
         if(nextLine != null) {
+            NextSpeechText.text = nextLine.Text;
             FormatCharacterAndSpeech(NextCharacter, NextSpeechBubble, NextSpeechText, nextLine);
 
             if(currentLine == null
