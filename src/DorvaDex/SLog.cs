@@ -52,9 +52,8 @@ namespace DorvaDex
 
 			public override string ToString()
 			{
-				// stringData is inserted without escaping, so a quote or backslash in it produces
-				// invalid JSON.
-				return string.Format("{{\"code\":{0},\"intData\":{1},\"stringData\":\"{2}\"}}", code, intData, stringData);
+				// stringData is escaped so quotes, backslashes and control characters keep the JSON valid.
+				return string.Format("{{\"code\":{0},\"intData\":{1},\"stringData\":\"{2}\"}}", code, intData, System.Text.Json.JsonEncodedText.Encode(stringData ?? ""));
 			}
 		}
 
@@ -138,11 +137,12 @@ namespace DorvaDex
 			if (!UnityEngine.Application.isEditor && !UnityEngine.Application.isWebPlayer) return;
 			switch(level)
 			{
-				// Exception and Off fall through with no output.
+				// Off falls through with no output.
 				case LogLevel.Spam: Debug.Log(message(), context); break;
 				case LogLevel.Info: Debug.Log(message(), context); break;
 				case LogLevel.Warn: Debug.LogWarning(message(), context); break;
 				case LogLevel.Error: Debug.LogError(message(), context); break;
+				case LogLevel.Exception: Debug.LogError(message(), context); break;
 			}
 		}
 	}
