@@ -7,8 +7,8 @@ namespace DorvaDex
 {
     public class SynDebug
     {
-        static HashSet<string> DisabledAsserts;
-		static HashSet<string> IgnoredAsserts = null;
+        static HashSet<string> DisabledAsserts = new HashSet<string>();
+		static HashSet<string> IgnoredAsserts = new HashSet<string>();
 
         [System.Diagnostics.Conditional("UNITY_EDITOR")]
         [System.Diagnostics.Conditional("DEBUG")]
@@ -36,7 +36,7 @@ namespace DorvaDex
             {
                 case 0: break;
                 case 1:
-                    // The sets start as null, so these Add calls throw until they are created.
+                    // The sets are created up front, so these Add calls record the choice directly.
                     IgnoredAsserts.Add(message + stackTrace);
                     message = "***IGNORED*** " + message;
                     break;
