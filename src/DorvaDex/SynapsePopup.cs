@@ -67,9 +67,9 @@ namespace DorvaDex
 		/// <returns>The depth.</returns>
 		public int getDepth()
 		{
-				// A default Bounds starts at the origin, so the result always includes the origin
-				// as well as the renderers.
+				// The bounds start from the first counted renderer, so only the renderers are included.
 				Bounds myBounds = new Bounds();
+				bool hasBounds = false;
 				Renderer[] allRenderers = gameObject.GetComponentsInChildren<Renderer>();
 				foreach (Renderer r in allRenderers)
 				{
@@ -77,7 +77,15 @@ namespace DorvaDex
 						{
 								continue;
 						}
-						myBounds.Encapsulate(r.bounds);
+						if (!hasBounds)
+						{
+								myBounds = r.bounds;
+								hasBounds = true;
+						}
+						else
+						{
+								myBounds.Encapsulate(r.bounds);
+						}
 				}
 				// extents.z is half the z size. A popup 30 units deep therefore reports 15.
 				return Mathf.CeilToInt(myBounds.extents.z);
