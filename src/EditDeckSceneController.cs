@@ -78,8 +78,8 @@ public class EditDeckSceneController : MonoBehaviour
 		updateLeaderCard();
 
         AutoDeckButton.IsOn = Managers.Player.AutoDeckSetting;
-        // The auto deck is fetched ahead of time; until the response arrives, the toggle would
-        // pass unset values to SetDeck.
+        // The auto deck is fetched ahead of time; until the response arrives, the toggle cannot
+        // be switched on.
         Managers.Deck.GetAutoDeck(response => 
             {
                 _potentialAutoDeck = response.AutoCards;
@@ -292,6 +292,13 @@ public class EditDeckSceneController : MonoBehaviour
     {
         // Turning the toggle off keeps the auto-built deck and only unlocks editing; turning it on
         // replaces the deck and rebuilds both lists.
+        if(button.IsOn && _potentialAutoDeck == null)
+        {
+            button.IsOn = false;
+            Managers.Popup.Message("Auto Deck is not ready yet. Please try again.");
+            return;
+        }
+
         Managers.Player.AutoDeckSetting = button.IsOn;
 
         if(button.IsOn)
