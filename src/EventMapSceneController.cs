@@ -173,9 +173,9 @@ public class EventMapSceneController : MonoBehaviour
 		int lastMissionID = 0;
 		for (int i = 0; i < MapNodes.Length; ++i)
 		{
-			// Dictionary.Add throws if two nodes hold the same MissionID, for example nodes that
-			// never got a mission in Start and keep the same default.
-			nodeDict.Add(MapNodes[i].MissionID, MapNodes[i]);
+			// Only the first node for each MissionID is kept, for example nodes that never got a
+			// mission in Start and keep the same default.
+			if (!nodeDict.ContainsKey(MapNodes[i].MissionID)) nodeDict.Add(MapNodes[i].MissionID, MapNodes[i]);
 			if (i > 0)
 			{
 				MapNodes[i].PreviousNode = MapNodes[i - 1];
