@@ -31,7 +31,7 @@ public class ExperimentManager : GameManager
             JSONObject variablesJSON = response.GetField("variables");
             foreach (JSONObject varJSON in variablesJSON.list)
             {
-                variables.Add(varJSON.Key, "" + varJSON);
+                variables.Add(varJSON.Key, varJSON.type == JSONObject.Type.STRING ? varJSON.str : "" + varJSON);
                 Debug.Log("Experiment variable: " + varJSON.Key + "=" + varJSON);
             }
         }
