@@ -37,7 +37,7 @@ public class HeroXPProgressBar : MonoBehaviour
             {
                 // MinValue and MaxValue are relative to the level's base XP, so the bar shows
                 // progress within the current level only.
-                Progress.MinValue = Managers.Card.CommanderLevelBaseXP(Level);
+                Progress.MinValue = 0;
                 Progress.MaxValue = Managers.Card.CommanderLevelMaxXP(Level) - Managers.Card.CommanderLevelBaseXP(Level);
                 if (_progressText != null)
                     _progressText.text = Progress.Value + "/" + Progress.MaxValue;
