@@ -138,6 +138,7 @@ public class InitializationManager : GameManager
         {
             float unpauseTime = Time.realtimeSinceStartup;
             data.Add("time_in_background", (int)(unpauseTime - _startTime));
+            _startTime = unpauseTime;
             // Passing true sends the AdX "Launch" event on resume; cold start in OnStartupComplete
             // passes false.
             HandleNewSession(true);
