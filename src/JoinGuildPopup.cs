@@ -43,17 +43,21 @@ public class JoinGuildPopup : Popup
 
     public void Awake()
     {
-        // Adds a perk row for every bonus. When an existing row is reused, it is also added to the
+        // Adds a perk row for every bonus. An existing row is reused and is not added to the
         // layout again.
         for (int i = 0; i < Managers.Guild.GuildBonus.Count; i++)
         {
-            GameObject go = i < this.PerkListContainer.ItemCount ? this.PerkListContainer.layoutItems[i].gameObj : GameObject.Instantiate(this.GuildPerkEntryPrefab);
+            bool reused = i < this.PerkListContainer.ItemCount;
+            GameObject go = reused ? this.PerkListContainer.layoutItems[i].gameObj : GameObject.Instantiate(this.GuildPerkEntryPrefab);
             go.SetActive(true);
 
             var entry = go.GetComponent<GuildPerkEntry>();
             entry.init(Managers.Guild.GuildBonus[i]);
             
-            this.PerkListContainer.AddLayout(entry.GetComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem());
+            if (!reused)
+            {
+                this.PerkListContainer.AddLayout(entry.GetComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem());
+            }
         }
         this.PerkListScroller.ContentLength = this.PerkListContainer.GetInnerSize().y;
     }
