@@ -178,9 +178,8 @@ public class LeaderCard : MonoBehaviour
 
         if (IsLocked) { return; }
 
-        var svrSkills = stats.Skills;
-        // Reverse changes the stats' list in place, so calling this again flips the order back;
-        // copy the list if order must hold.
+        var svrSkills = stats.Skills.ToList();
+        // Reverse works on a copy, so the stats' list keeps its order across calls.
         svrSkills.Reverse();
         int count = Mathf.Min(svrSkills.Count, Skills.Length);
         for (int i = 0; i < count; i++)
