@@ -157,6 +157,7 @@ public class LeaderIsland : MonoBehaviour
         }
 
         ScreenUtil.SetSprite(Portrait, imageNames);
+        Portrait.FlipX = Flipped;
         if (IsLocked)
         {
             ScreenUtil.SetGreyShader(Portrait.GetComponent<MeshRenderer>());
@@ -166,6 +167,7 @@ public class LeaderIsland : MonoBehaviour
         {
             yield return new WaitForSeconds(duration);
             ScreenUtil.SetSprite(Portrait, model.LeaderPictureDialog, model.BundleID, "LeadersBosses" , x => {
+                Portrait.FlipX = Flipped;
                 if (IsLocked)
                 {
                     ScreenUtil.SetGreyShader(Portrait.GetComponent<MeshRenderer>());
