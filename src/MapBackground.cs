@@ -57,7 +57,7 @@ public class MapBackground : MonoBehaviour
         {
             // Loads are asynchronous. A result is dropped if this object lost its background or a
             // later Init asked for another asset or bundle.
-            if( Background != null && x == assetName && BundleID == _bundleID )
+            if( Background != null && x == assetName && BackgroundImage == _backgroundImage && BundleID == _bundleID )
             {
                 SetBackground( y );
             }
