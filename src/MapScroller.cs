@@ -92,6 +92,7 @@ public class MapScroller : MonoBehaviour {
     private MapNodeView _unlockedNode = null;
     private MapNodeView _masteryNode = null;
     private MapCampaignView _unlockedCampaign = null;
+    private int _scrollVersion = 0;
 
     /// <summary>
     /// Picks the starting campaign. An unlocking mission wins over a mastery mission, which wins
@@ -519,6 +520,7 @@ public class MapScroller : MonoBehaviour {
     {
         // Out-of-range targets clamp, so scrolling past either end settles back on the edge page.
         index = Mathf.Clamp(index, 0, Campaigns.Count - 1);
+        int scrollVersion = _scrollVersion;
         float targetPosX = -(CampaignWidth * index);
         float currentPosX = Container.localPosition.x;
 
@@ -542,8 +544,11 @@ public class MapScroller : MonoBehaviour {
 
         Container.GetComponent<tk2dUIItem>().enabled = true;
 
-        CurrentCampaignIndex = index;
-        OnScrollEnd();
+        if (scrollVersion == _scrollVersion)
+        {
+            CurrentCampaignIndex = index;
+            OnScrollEnd();
+        }
 
         if (callback != null)
         {
@@ -561,6 +566,7 @@ public class MapScroller : MonoBehaviour {
         // Jumps without animation. Any running scroll tween is killed so it cannot move the
         // container afterwards.
         Go.killAllTweensWithTarget(Container);
+        _scrollVersion++;
 
         CurrentCampaignIndex = targetIndex;
         OnScrollEnd();
