@@ -41,8 +41,7 @@ public class MeshAsset
                 Managers.Assets.loadBundle(bundleID);
             }
 			
-            if(callback != null)
-                loadedCallback += callback;
+            loadedCallback = callback;
 
             // Replies for any other name are ignored in loadMeshFromBundle, because meshName has
             // already changed.
@@ -135,10 +134,10 @@ public class MeshAsset
     { 
         if (mesh != null)
         {
-            // Destroy is deferred to frame end. meshName is reset only when a mesh existed.
+            // Destroy is deferred to frame end. meshName is reset whether or not a mesh existed.
             MonoBehaviour.Destroy(mesh.gameObject);
             mesh = null;
-            meshName = null;
         }
+        meshName = null;
     }
 }
