@@ -102,9 +102,9 @@ public class NotificationManager : GameManager
 			}
 		}
 		
-		// A research delay passes this check too, so turning the energy setting off also
-		// suppresses a research notification.
-		if(delayTime > 0 && Managers.Player.EnergyNotifSetting)  //if > 0, we've found a result... set the notification!!!
+		// A research delay is already gated by its own setting, so only an energy delay also
+		// needs the energy setting on here.
+		if(delayTime > 0 && (key == "Research" || Managers.Player.EnergyNotifSetting))  //if > 0, we've found a result... set the notification!!!
 		{
 			delayTime = AdjustNotificationTime(delayTime);
 			ScheduleNotification(key, delayTime, title, message);

@@ -45,6 +45,13 @@ public class DeviceTests
 		AssertFiresIn("Stamina Recharged!", 600 + 600 * 4);
 		AssertFiresIn("Come back, please!", 7 * 24 * 3600);
 
+		// research has its own setting: with the energy and stamina reminders off it still comes
+		Managers.Player.EnergyNotifSetting = false;
+		Managers.Notification.ScheduleOnPauseNotifications();
+		AssertFiresIn("Research Complete!", 3000);
+		Assert.DoesNotContain(EtceteraAndroid.ScheduledNotifications, n => n.title == "Stamina Recharged!");
+		Managers.Player.EnergyNotifSetting = true;
+
 		// without research the energy reminder comes, at least two hours away (20 of 30 energy back at 300 s each is 3000 s)
 		Managers.Player.ResearchNotifSetting = false;
 		Managers.Notification.ScheduleOnPauseNotifications();
