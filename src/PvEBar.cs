@@ -46,6 +46,7 @@ public class PvEBar : tk2dUIProgressBar
             rechargeTime = Managers.Player.EnergyRechargeTimeLeft;
             if (rechargeTime > 0)
             {
+                TimeFrame.SetActive(true);
                 // Example: 3725 seconds shows "1:02:05" and 125 seconds shows "2:05". Hours wrap
                 // after 60 because of the modulo by 3600*60.
                 if (rechargeTime > 60 * 60)
@@ -64,7 +65,7 @@ public class PvEBar : tk2dUIProgressBar
             {
                 // hide everything.
                 TimeText.text = string.Empty;
-                // The frame is never reactivated here once the timer reaches zero.
+                // The frame is reactivated when a new countdown starts.
                 TimeFrame.SetActive(false);
             }
         }
