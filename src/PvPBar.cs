@@ -43,6 +43,7 @@ public class PvPBar : tk2dUIProgressBar
             rechargeTime = Managers.Player.StaminaRechargeTimeLeft;
             if (rechargeTime > 0)
             {
+                TimeFrame.SetActive(true);
                 // Example: 3725 seconds shows "1:02:05" and 125 seconds shows "2:05". Hours wrap
                 // after 60.
                 if (rechargeTime > 60 * 60)
@@ -61,7 +62,7 @@ public class PvPBar : tk2dUIProgressBar
             {
                 // hide everything.
                 TimeText.text = string.Empty;
-                // Hidden when the timer reaches zero and never shown again by this class.
+                // Hidden when the timer reaches zero and shown again when a countdown restarts.
                 TimeFrame.SetActive(false);
             }
         }
