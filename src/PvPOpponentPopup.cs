@@ -177,10 +177,11 @@ public class PvPOpponentPopup : Popup
     public void OnRefresh()
     {
 		IsTouchEnabled = false;
-        // Touch was disabled just above and this early return does not re-enable it.
+        // Touch was disabled just above, so this early return re-enables it.
         if (Managers.Player.SoftCurrency < Opponent.RefreshCost)
         {
             Managers.Popup.Message("Not enough coins to get new opponent.", null, null, 4.0f);
+            IsTouchEnabled = true;
             return;
         }
 

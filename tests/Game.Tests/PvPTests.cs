@@ -100,6 +100,20 @@ public class PvPTests
 		Assert.Equal("2002", GameHost.Server.LastForm("startHuntingBattle")["target_user_id"]);
 	}
 
+	[Fact]
+	public void ArenaOpponentPopup_RefreshWithTooFewCoinsSendsNothingAndStaysTouchable()
+	{
+		GameHost.Boot();
+		OpenArena().ShowFightPopup();
+		PvPOpponentPopup popup = UnityEngine.Object.FindObjectOfType<PvPOpponentPopup>();
+		GameHost.RunUntil(() => popup.IsTouchEnabled, "the popup is not shown");
+		Managers.Arena.PVPOpponent.RefreshCost = Managers.Player.SoftCurrency + 1;
+		popup.OnRefresh();
+		GameHost.Run(10);
+		Assert.Equal(0, GameHost.Sent("refreshHuntingTargets"));
+		Assert.True(popup.IsTouchEnabled);
+	}
+
 	// The PvPScreen scene's object as the engine creates it on load: inspector references set, popup prefabs with their parts, no art.
 	static PvPSceneController OpenArena()
 	{
