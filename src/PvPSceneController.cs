@@ -111,11 +111,12 @@ public class PvPSceneController : MonoBehaviour {
 		if (Managers.Screen.ScreenParams.ContainsKey("POPUP_PROMPT")) {
 			switch (Managers.Screen.ScreenParams["POPUP_PROMPT"]) {
 				case "SHOP_PROMPT":
-					// This suggestion popup is built but not shown here.
+					// This suggestion popup is built and shown here.
 					var popup = Managers.Popup.Load<PostBattleSuggestionPopup>().Init("Shop");
 					popup.setOnAction(x => {
 						Managers.Popup.Load<ShopPopup>().Init(0, "shop", "home_screen").ShowOrQueue();
 					});
+					popup.Show();
 					Managers.Player.SessionEventAdd("SHOP_PROMPT");
 					break;
 				case "PVP_FIGHT_PROMPT":

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -114,8 +115,17 @@ public class PvPTests
 		Assert.True(popup.IsTouchEnabled);
 	}
 
+	[Fact]
+	public void ArenaShopPrompt_ShowsTheSuggestionPopup()
+	{
+		GameHost.Boot();
+		Resources.Provide("Prefabs/Popups/PostBattleSuggestionPopup", Prefab<PostBattleSuggestionPopup>(Fill));
+		OpenArena(new Dictionary<string, string> { { "POPUP_PROMPT", "SHOP_PROMPT" } });
+		GameHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<PostBattleSuggestionPopup>()?.IsVisible == true, "no shop suggestion");
+	}
+
 	// The PvPScreen scene's object as the engine creates it on load: inspector references set, popup prefabs with their parts, no art.
-	static PvPSceneController OpenArena()
+	static PvPSceneController OpenArena(Dictionary<string, string> screenParams = null)
 	{
 		PvPSceneController screen = null;
 		Action<Scene, LoadSceneMode> load = (s, m) =>
@@ -132,7 +142,7 @@ public class PvPTests
 		SceneManager.sceneLoaded += load;
 		try
 		{
-			Managers.Screen.NavigateTo(TScreen.PvP);
+			Managers.Screen.NavigateTo(TScreen.PvP, screenParams);
 			GameHost.RunUntil(() => Managers.Screen.CurrentScreen == TScreen.PvP && screen != null, "no arena screen");
 		}
 		finally { SceneManager.sceneLoaded -= load; }
