@@ -30,11 +30,14 @@ public class QuestToastNotification : MonoBehaviour
     private void OnEnable()
     {
         Messenger<int>.AddListener("ACHIEVEMENT_PROGRESS_UPDATED", this.OnAchievementUpdated);
+        StartCoroutine(this.ShowUpdated());
     }
 
     private void OnDisable()
     {
         Messenger<int>.RemoveListener("ACHIEVEMENT_PROGRESS_UPDATED", this.OnAchievementUpdated);
+        StopAllCoroutines();
+        this.isActive = false;
     }
 
     private void Start()
@@ -57,6 +60,8 @@ public class QuestToastNotification : MonoBehaviour
         Go.killAllTweensWithTarget(this.questView.transform);
         this.questView.transform.position = this.hiddenTransform.position;
         this.questView.gameObject.SetActive(false);
+        StopAllCoroutines();
+        this.isActive = false;
         StartCoroutine(this.ShowUpdated());
     }
 
