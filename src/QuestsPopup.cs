@@ -165,6 +165,11 @@ public class QuestsPopup : Popup
             // rows are removed.
             int idx = quests.IndexOf(currentExpandedQuest);
             QuestsContainer.AddLayoutAtIndex(currentExpandedQuest.GetComponent<tk2dUILayout>(), tk2dUILayoutItem.FixedSizeLayoutItem(), idx);
+
+            if (currentExpandedQuest.questID != questID)
+            {
+                currentExpandedQuest = null;
+            }
         }
 
         if (currentExpandedQuest == null)
