@@ -32,7 +32,7 @@ public class RecursiveSortingLayerExposer : MonoBehaviour
 		{
 		initialize();
 		}
-		else if(AutoUpdateTransformList && GetComponentsInChildren<Transform>(true).Length != transforms.Count)
+		else if(Recursive && AutoUpdateTransformList && GetComponentsInChildren<Transform>(true).Length != transforms.Count)
 		{
 		initialize();
 		}
@@ -67,7 +67,7 @@ public class RecursiveSortingLayerExposer : MonoBehaviour
 		{
 		initialize();
 		}
-		else if(AutoUpdateTransformList && GetComponentsInChildren<Transform>(true).Length != transforms.Count)
+		else if(Recursive && AutoUpdateTransformList && GetComponentsInChildren<Transform>(true).Length != transforms.Count)
 		{
 		initialize();
 		}
