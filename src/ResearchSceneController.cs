@@ -305,10 +305,11 @@ public class ResearchSceneController : UnityEngine.MonoBehaviour
 	private System.Collections.IEnumerator  CompleteResearchAfterRush ( ResearchSlot slot )
 	{
 		// Touch stays off through the 1s pause so the refreshed slot is seen before the door
-		// opens; CompleteResearch re-enables it, except when it finds no combo.
+		// opens; it is turned back on before CompleteResearch, which turns it off while it works.
 		touchEnabled = false;
 		slot.Refresh();
 		yield return new UnityEngine.WaitForSeconds(1f);
+		touchEnabled = true;
 		CompleteResearch(slot);
 	}
 
