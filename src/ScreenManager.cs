@@ -127,11 +127,16 @@ public class ScreenManager : GameManager
 	{
 		Debug.Log ("current level: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene ().name + ", loading level: " + screen.ToString ());
 
-		// Set before the early returns, so a request refused while loading or not ready can still
+		if (_isLoading) {
+			Debug.Log ("waiting for screen load...");
+			return false;
+		}
+
+		// Set before the not-ready return, so a request refused while not ready can still
 		// be replayed by BecameReady.
 		_nextScreen = screen;
 
-		if (_isLoading || !DorvaDex.AbstractManagers.IsReady) {
+		if (!DorvaDex.AbstractManagers.IsReady) {
 			Debug.Log ("waiting for screen load...");
 			return false;
 		}

@@ -67,6 +67,17 @@ public class FrameworkTests
 	}
 
 	[Fact]
+	public void NavigateTo_ARequestRefusedWhileAScreenLoadsLeavesThatScreenCurrent()
+	{
+		GameHost.Boot();
+		Assert.True(Managers.Screen.NavigateTo(TScreen.Shop));
+		Assert.False(Managers.Screen.NavigateTo(TScreen.Research));
+		GameHost.RunUntil(() => Managers.Screen.CurrentScreen != TScreen.Home, "no screen change");
+		Assert.Equal(TScreen.Shop, Managers.Screen.CurrentScreen);
+		Assert.Equal("ShopScreen", EngineLoop.LoadedScenes.Last());
+	}
+
+	[Fact]
 	public void LostConnection_ShowsItsScreenAndForceShutdownStopsEveryManager()
 	{
 		GameHost.Boot();
