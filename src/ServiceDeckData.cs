@@ -51,9 +51,9 @@ public class ServiceDeckData : ServiceData
 		Name = json.ToJSONString("name", string.Empty);
 		RepairStartTime = json.ToJSONLong("repair_start_time", 0);
 		RepairEndTime = json.ToJSONLong("repair_end_time", 0);
-		// Single.Parse throws on a present but non-numeric value and follows the current culture's
+		// Single.Parse throws on a present but non-numeric value and follows the invariant culture's
 		// decimal separator; an absent field yields 1.
-		PowerLevel = Single.Parse(json.ToJSONString("power_level", "1"));
+		PowerLevel = Single.Parse(json.ToJSONString("power_level", "1"), System.Globalization.CultureInfo.InvariantCulture);
 		SquadDamage = json.ToJSONInt("squad_damage", 0);
 		MaxDamage = json.ToJSONInt("max_damage", 0);
 		RepairSpeed = json.ToJSONInt("repair_speed", 0);
