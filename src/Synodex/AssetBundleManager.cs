@@ -42,7 +42,7 @@ namespace Synodex
             {
                 // Because minLevel is the only factor that determines whether or not the user should download it,
                 // use minLevel to calculate.
-                return _assetBundles.Count( x => ( x.minLevel <= Managers.Player.Level ) );
+                return _assetBundles == null ? 0 : _assetBundles.Count( x => ( x.minLevel <= Managers.Player.Level ) );
             }
         }
 
