@@ -154,7 +154,7 @@ public class TouchHandler : MonoBehaviour
 	
 			//get z-distance of selected object from camera
 			float dist = -Camera.main.transform.position.z + (_selectedGameObject.transform.localPosition.z *
-															  _selectedGameObject.transform.parent.transform.localScale.z);
+															  (_selectedGameObject.transform.parent != null ? _selectedGameObject.transform.parent.transform.localScale.z : 1f));
 
 			//assume z axis of touched gameObject is same depth as parent
 			Vector3 currTouchWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(_touchPos.x, _touchPos.y, dist));
@@ -179,7 +179,7 @@ public class TouchHandler : MonoBehaviour
         }
         
         float dist = -Camera.main.transform.position.z + (_selectedGameObject.transform.localPosition.z *
-                                                            _selectedGameObject.transform.parent.transform.localScale.z);
+                                                            (_selectedGameObject.transform.parent != null ? _selectedGameObject.transform.parent.transform.localScale.z : 1f));
 
         //assume z axis of touched gameObject is same depth as parent
         Vector3 startTouchWorldPos = Camera.main.ScreenToWorldPoint(new Vector3(touchStartPos.x, touchStartPos.y, dist));
