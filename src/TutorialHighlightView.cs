@@ -218,7 +218,7 @@ public class TutorialHighlightView : MonoBehaviour
             isDragging = false;
 
             // send drag message if dragged onto the correct spot, otherwise move it back
-            if (dragTargetCollider.bounds.Contains(new Vector3(_target.transform.position.x, _target.transform.position.y, dragTargetCollider.transform.position.z)))
+            if (dragTargetCollider != null && dragTargetCollider.bounds.Contains(new Vector3(_target.transform.position.x, _target.transform.position.y, dragTargetCollider.transform.position.z)))
             {
                 _target.transform.localScale = targetInitialScale;
                 if (_onDragEvent != null)
