@@ -365,7 +365,7 @@ public class TutorialManager : GameManager
 			if (th.Name == null || th.Name == o.name) {
 				// A view already made for this target is set up again instead of creating a second
 				// one.
-				if (obj == null) {
+				if (obj == null || th.Name == null) {
 					obj = Instantiate(Resources.Load<GameObject>("Prefabs/Tutorial/TutorialHighlight") ).GetComponent<TutorialHighlightView>();
 					obj.Init(o, Container.transform, th.OnTap, th.OnDrag, th.DragTarget, th.Order, th.ShowHighlight);
 				}
