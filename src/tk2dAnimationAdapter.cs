@@ -20,12 +20,14 @@ public class tk2dAnimationAdapter : MonoBehaviour
 		if (sprite != null)
 		{
 			color = sprite.color;
+			scale = sprite.scale;
 		}
 		
 		if (textMesh != null)
 		{
 			// When both components are present, the text mesh color wins as the starting color.
 			color = textMesh.color;
+			scale = textMesh.scale;
 		}
 	}
 	
