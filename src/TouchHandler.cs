@@ -188,8 +188,8 @@ public class TouchHandler : MonoBehaviour
     
         // Time since the touch began; a tap needs 0.15 seconds or less and 0.1 world units or less
         // of movement.
-        float abc = (Time.time - touchStartTime);
-        if ( abc <= TAP_GESTURE_DURATION_THRESHOLD && vec.magnitude <= TAP_GESTURE_POS_DELTA_THRESHOLD )
+        float touchDuration = (Time.time - touchStartTime);
+        if ( touchDuration <= TAP_GESTURE_DURATION_THRESHOLD && vec.magnitude <= TAP_GESTURE_POS_DELTA_THRESHOLD )
         {
             return TouchGesture.tap;
         }
