@@ -76,7 +76,7 @@ public class SerializedFunctionCall
             // The serialized target overrides the argument.
             target = this.target;
         }
-        Func<object, Type, BindingFlags, bool> robot = (object _target, Type t, BindingFlags bindings) =>
+        Func<object, Type, BindingFlags, bool> tryInvoke = (object _target, Type t, BindingFlags bindings) =>
         {
             MethodInfo mi = t.GetMethod(this.name, bindings,
                 null, this.FunctionValueTypes, null);
@@ -103,17 +103,17 @@ public class SerializedFunctionCall
             // method.
             foreach (Component component in components)
             {
-                value |= robot(component, component.GetType(),
+                value |= tryInvoke(component, component.GetType(),
                     BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             }
         }
         else if(IsStatic)
         {
-            value |= robot(null, (Type)target, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            value |= tryInvoke(null, (Type)target, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
         }
         else
         {
-            value |= robot(target, target.GetType(),
+            value |= tryInvoke(target, target.GetType(),
                 BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
         }
 
