@@ -68,9 +68,9 @@ public class NotificationManager : GameManager
 		if(delayTime == 0 && Managers.Player.ResearchNotifSetting)
 		{
 			Dictionary<int, Combo> researched = Managers.Combo.GetResearchedCombos();
-			foreach(int cardID in researched.Keys)
+			foreach(int slot in researched.Keys)
 			{
-				int timeLeft = Managers.Combo.GetResearchTimeLeft(cardID);
+				int timeLeft = Managers.Combo.GetResearchTimeLeft(slot);
 				// A timeLeft below the current delayTime is skipped, so the longest remaining
 				// research sets the notification and its card names.
 				if(timeLeft < delayTime)
@@ -80,7 +80,7 @@ public class NotificationManager : GameManager
 				key = "Research";
 				delayTime = timeLeft;
 				title = "Research Complete!";
-				message = string.Format("Your {0} + {1} research is complete! Come back now to see what you've discovered!",Managers.Card.getCardName(researched[cardID].comboCard1ID), Managers.Card.getCardName(researched[cardID].comboCard2ID));
+				message = string.Format("Your {0} + {1} research is complete! Come back now to see what you've discovered!",Managers.Card.getCardName(researched[slot].comboCard1ID), Managers.Card.getCardName(researched[slot].comboCard2ID));
 			}
 		}
 
