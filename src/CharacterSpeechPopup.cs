@@ -243,8 +243,6 @@ public class CharacterSpeechPopup : Popup {
 
             NextSpeechBubble.gameObject.SetActive(true);
 
-            NextSpeechText.text = nextLine.Text;
-
             new GoTweenChain()
                 .append(new GoTween(
                     NextSpeechBubble,
