@@ -27,6 +27,7 @@ public class DataManager : AbstractManager
     private HashSet<APIResponseListener> listeners = new HashSet<APIResponseListener>();
 
 	private int _itemsLoaded;
+	private int _itemsToLoad;
 	private bool _isLoading;
 	private Dictionary<string, string> dataMap;
 
@@ -127,6 +128,8 @@ public class DataManager : AbstractManager
 		_status = TManagerStatus.Shutdown;
 		
 		_itemsLoaded = 0;
+		// Counted here, so a file added while this round loads waits for the next Refresh.
+		_itemsToLoad = dataFiles.Length + (extraDataFiles != null ? extraDataFiles.Count : 0);
 
 		if (!string.IsNullOrEmpty(tutorialFile))
         {
@@ -218,11 +221,8 @@ public class DataManager : AbstractManager
     {
 		_itemsLoaded++;
 
-		// The total is recomputed on every call. For example, 5 inspector files plus 2 extra files
-		// means completion on the 7th load.
-		int numExtraFiles = extraDataFiles != null ? extraDataFiles.Count : 0; 
-		int numFilesToLoad = dataFiles.Length + numExtraFiles;
-		if (_itemsLoaded >= numFilesToLoad)
+		// For example, 5 inspector files plus 2 extra files means completion on the 7th load.
+		if (_itemsLoaded >= _itemsToLoad)
         {
 			OnComplete();
 		}
@@ -276,7 +276,7 @@ public class DataManager : AbstractManager
                 fields.Add(builder.ToString());
             	// The nested path is resolved against the blob while parsing, before the outer
             	// lookup.
-            	builder = new StringBuilder(GetJSONData(string.Join("\\", fields.ToArray())).StringValue);
+            	builder = new StringBuilder(GetJSONData(string.Join("\\", fields.ToArray()))?.StringValue);
                 fields.Clear();
                 break;
             }
@@ -298,6 +298,7 @@ public class DataManager : AbstractManager
         	var field = fields[i];
             if (!result.TryGetField(fields[i], out result))
             {
+                break;
             }
 		}
 

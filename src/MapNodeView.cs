@@ -350,10 +350,11 @@ public class MapNodeView : MonoBehaviour
                 child.color = Color.clear;
             }
             
-            IsHidden = false;
-            // The object is activated in the begin handler, because a fade-out leaves it inactive.
+            // The object is activated in the begin handler, because a fade-out leaves it inactive,
+            // and before IsHidden is cleared, so SetHidden finds its sprites.
             // Colliders are enabled only after the fade finishes.
             gameObject.SetActive(true);
+            IsHidden = false;
         });
         flow.setOnCompleteHandler(a =>
         {

@@ -651,6 +651,7 @@ public class PlayerManager : GameManager
 
 		_autoPilotSetting = data.Flags.AutoPilotOn;
 		_soundSetting = data.Flags.SoundOn;
+		_vfxSetting = data.Flags.VfxOn;
 		_musicSetting = data.Flags.MusicOn;
 		_combatSpeedSetting = data.Flags.Speed;
 		_tutorialSetting = data.Flags.Tutorial;

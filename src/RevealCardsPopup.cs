@@ -57,8 +57,8 @@ public class RevealCardsPopup : Popup
 
 	private void ShowRewards()
 	{
-		// No box is spawned and Continue does not close the reward popup; its hide handler then
-		// calls _onAfterRewards.
+		// No box is spawned and Continue closes the reward popup; its hide handler then calls
+		// _onAfterRewards.
 		RewardPopup rewardPopup = Managers.Popup.Load<RewardPopup>(null).Init(_cardIDs, _storeItem, false, null, string.Empty, true);
 		rewardPopup.setOnHide(popup =>
 		{

@@ -1,13 +1,13 @@
 using DorvaDex.Data;
 
 /// <summary>
-/// User settings flags. Music and sound default to on.
+/// User settings flags. Music, sound and VFX default to on.
 /// </summary>
 public class ServiceUserFlagData : ServiceData
 {
 	public ServiceUserFlagData() : base()
 	{
-		MusicOn = SoundOn = true;
+		MusicOn = SoundOn = VfxOn = true;
 	}
 	public ServiceUserFlagData(JSONObject json) : base()
 	{
@@ -17,6 +17,7 @@ public class ServiceUserFlagData : ServiceData
 	#region Data fields
 	public bool MusicOn {get;set;}
 	public bool SoundOn {get;set;}
+	public bool VfxOn {get;set;}
 	public int Tutorial {get;set;}
 	public bool AutoPilotOn {get;set;}
 	public bool AutoComboOn { get; set; }
@@ -35,6 +36,7 @@ public class ServiceUserFlagData : ServiceData
 		
 		MusicOn = json.ToJSONBool("music", true);
 		SoundOn = json.ToJSONBool("sound", true);
+		VfxOn = json.ToJSONBool("high_quality_vfx", true);
 		Tutorial = json.ToJSONInt("tutorial", 0);
 		AutoPilotOn = json.ToJSONBool("autopilot", false);
 		// Speed defaults to 0.

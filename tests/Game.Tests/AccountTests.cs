@@ -1,5 +1,6 @@
 using System;
 using DorvaDex;
+using DorvaDex.Data;
 using UnityEngine;
 using Xunit;
 using static TestPrefabs;
@@ -66,6 +67,15 @@ public partial class AccountTests
 		PlayerManager p = Managers.Player;
 		Assert.Equal(new object[] { false, false, false, true, true, true, 4 },
 			new object[] { p.MusicSetting, p.SoundSetting, p.VfxSetting, p.AutoPilotSetting, p.AutoComboSetting, p.AutoDeckSetting, p.CombatSpeedSetting });
+	}
+
+	[Fact]
+	public void Options_ShowTheVfxFlagTheUserDataCarries()
+	{
+		GameHost.Boot();
+		// As a later session's reply brings the flag a player turned off before.
+		AbstractManagers.DispatchAPIResponse(new JSONObject("{\"user_data\": {\"user_id\": 1, \"flags\": {\"high_quality_vfx\": 0}}}"));
+		Assert.False(OpenOptions().VfxButton.IsOn);
 	}
 
 	[Fact]

@@ -77,6 +77,24 @@ public class MissionTests
 		finally { SceneManager.sceneLoaded -= load; Messenger.RemoveListener("SCENE_READY", onReady); }
 	}
 
+	[Fact]
+	public void MapNode_FadesBackInAfterAFadeOutLeftItInactive()
+	{
+		GameHost.Boot();
+		var o = new GameObject("MapNodeView");
+		o.SetActive(false);
+		MapNodeView node = o.AddComponent<MapNodeView>();
+		Fill(node);
+		o.SetActive(true);
+		node.FadeOutTween().play();
+		GameHost.RunUntil(() => !o.activeSelf, "the node did not fade out");
+		node.FadeInTween().play();
+		GameHost.RunUntil(() => o.activeSelf, "the node did not fade back in");
+		GameHost.Run(5);
+		Assert.False(node.IsHidden);
+		Assert.Equal(Color.white, node.Portrait.color);
+	}
+
 	// The MapScreen scene's objects as the engine creates them: every inspector reference set, no art.
 	static MapSceneController LoadMapScreen()
 	{

@@ -1,5 +1,6 @@
 using System.Linq;
 using CardBabies.Data;
+using DorvaDex;
 using Xunit;
 
 // The static data as the start leaves it: the served XML files as the card and mission managers read them.
@@ -56,5 +57,27 @@ public class StaticDataTests
 		Assert.Null(Managers.Card.GetCardStats(99, 1));
 		Assert.Null(Managers.Card.GetCardStats(3, 9));
 		Assert.Null(Managers.Combo.GetComboResult(99, 1));
+	}
+
+	[Fact]
+	public void DataRefresh_AFileAddedWhileFilesLoadIsFetchedByTheNextRefresh()
+	{
+		GameHost.Boot();
+		DataManager data = AbstractManagers.Data;
+		data.Refresh();
+		data.AddDataFile("cards_copy", "assets/cards.xml");
+		GameHost.RunUntil(() => data.Status == TManagerStatus.Started, "the refresh never completed");
+		Assert.Equal(string.Empty, data.GetData("cards_copy"));
+		data.Refresh();
+		GameHost.RunUntil(() => data.Status == TManagerStatus.Started, "the next refresh never completed");
+		Assert.Equal(data.GetData("cards"), data.GetData("cards_copy"));
+	}
+
+	[Fact]
+	public void JSONData_APathThroughAnAbsentFieldGivesNull()
+	{
+		GameHost.Boot();
+		Assert.Null(AbstractManagers.Data.GetJSONData("missing\\name"));
+		Assert.Null(AbstractManagers.Data.GetJSONData("users\\<missing\\id>\\name"));
 	}
 }
